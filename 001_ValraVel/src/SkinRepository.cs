@@ -50,7 +50,7 @@ public sealed class SkinRepository
 
         var cType = type.ToString();
         foreach (string folder in folders)
-            if(GetPopupSkinContent(folder).ProtectionSchemes.Any(ff => ff.ProtectionSchemeType == cType))
+            if(GetPopupSkinContent(folder).ProtectionSchemes.Any(ff => ff.SchemeName == cType))
                 result.Add(folder);
 
         return result.ToArray();
@@ -87,8 +87,8 @@ public sealed class SkinRepository
                 .Cast<ProtectionScheme>()
                 .Select(i => new SkinProtectionScheme()
                     {
-                        ProtectionSchemeType = i.ToString(),
-                        Enabled = true,
+                        SchemeName = i.ToString(),
+                        IsSuitable = true,
                         IsUnique = false
                     }).ToArray();
 

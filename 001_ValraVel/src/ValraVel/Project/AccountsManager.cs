@@ -136,7 +136,7 @@ namespace ValraVel.Project
                 GetHomeFolder(Properties.Settings.Default.WorkingFolder)
                 + @"\Accounts\accounts.bin";
 
-            var b = BinarySerializer.SaveToFile(sFileDirectory, p);
+            var b = BinarySerializer.SaveToFile(sAccountsLocation, p);
 
             if (b)
             { 
@@ -926,6 +926,7 @@ namespace ValraVel.Project
                     {// если нашли в проектах в пуле возможностей
 
                         gotit.SetStatus(localMachProjIdsArray.Status);
+                        gotit.SetDetails(localMachProjIdsArray);
 
                         gotit.GetAccountManageDb().Update(localMachProjIdsArray);
                         gotit.TimeLoggedUpdate();

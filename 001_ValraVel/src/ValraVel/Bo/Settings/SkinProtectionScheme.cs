@@ -18,13 +18,16 @@ namespace ValraVel.Bo.Settings
         }
 
         /// <summary>
-        /// Both properties are written as XML attributes of the element, not as child elements.
+        /// All properties are written as XML attributes of the element, not as child elements.
         /// </summary>
         [XmlAttribute]
         public string SchemeName { get; set; }
 
         [XmlAttribute]
         public bool IsSuitable { get; set; }
+
+        [XmlAttribute]
+        public bool IsUnique { get; set; }
 
     }
 }

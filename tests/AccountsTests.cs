@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ValraVel.Project;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class AccountsTests
+{
+    private static readonly string AccountsFile = Path.Combine(ItpCommon.Constants.Folders.GetHomeFolder(ValraVel.Properties.Settings.Default.WorkingFolder), "Accounts", "accounts.bin");
+
+    internal static void WaitFor(Func<bool> p)
+    {
+        for (int i = 0; i < 200 && !p(); i++)
+            Thread.Sleep(100);
+        Assert.True(p());
+    }
+
+    private static AccountsManager Load()
+    {
+        AccountsManager x;
+        AccountsManager.LoadAccounts(out x);
+        return x;
+    }
+
+    [Fact]
+    public void AccountsAreSavedEncryptedAndLoadedBackSorted()
+    {
+        File.Delete(AccountsFile);
+        var manager = Load();
+        Assert.Empty(manager.GetAccounts());
+        var zed = new AccountsManager.AccountItem("zed", "zedpass");
+        var amy = new AccountsManager.AccountItem("amy", "amypass");
+        var tom = new AccountsManager.AccountItem("tom", "tompass");
+        Assert.True(manager.AddAccount(zed));
+        Assert.True(manager.AddAccount(amy));
+        Assert.True(manager.AddAccount(tom));
+        Assert.False(manager.AddAccount(tom));
+        Assert.True(manager.RemoveAccount(tom));
+        Assert.False(manager.RemoveAccount(tom));
+        manager.SetDefaultLogin(1);
+
+        AccountsManager.AccountItem found;
+        Assert.True(manager.FindAccount("amy", out found));
+        Assert.Same(amy, found);
+        Assert.False(manager.FindAccount("tom", out found));
+
+        WaitFor(() => File.Exists(AccountsFile) && Load().GetAccounts().Count == 2);
+        var bytes = File.ReadAllText(AccountsFile);
+        Assert.DoesNotContain("amypass", bytes);
+        Assert.DoesNotContain("zed", bytes);
+
+        var loaded = Load();
+        Assert.Equal(new[] { "amy", "zed" }, loaded.GetAccounts().Select(a => a.GetLogin()));
+        Assert.Equal("zedpass", loaded.GetAccounts()[1].GetPassword());
+        Assert.Equal(1, loaded.GetDefaultLogin());
+    }
+
+    [Fact]
+    public void AccountItemSurvivesTheEncryptedSerialization()
+    {
+        var item = new AccountsManager.AccountItem("carol", "p@ss");
+        byte[] data;
+        Assert.True(BinarySerializer.SerializeToBytes(item, out data));
+        object back;
+        Assert.True(BinarySerializer.DeserializeFromBytes(data, out back));
+        var copy = (AccountsManager.AccountItem)back;
+        Assert.Equal("carol", copy.GetLogin());
+        Assert.Equal("p@ss", copy.GetPassword());
+        Assert.Equal(item.GetAccountFolder(), copy.GetAccountFolder());
+        Assert.Equal(item.GetCreatedAt(), copy.GetCreatedAt());
+    }
+
+    [Fact]
+    public void AnUnreadableAccountsFileGivesAFreshManager()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(AccountsFile));
+        File.WriteAllText(AccountsFile, "not an accounts file");
+        var manager = Load();
+        Assert.Empty(manager.GetAccounts());
+        Assert.Equal(-1, manager.GetDefaultLogin());
+        File.Delete(AccountsFile);
+    }
+}
