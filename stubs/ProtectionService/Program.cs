@@ -12,7 +12,8 @@ using ValraVel.PublicProtectionService;
 
 namespace ProtectionServiceStub
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    // Mono hands a thrown FaultException's reason to the client only with the exception details on.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, IncludeExceptionDetailInFaults = true)]
     public class ProtectionService : IPublicProtectionService
     {
         private readonly string _dataFile;
