@@ -1,3 +1,4 @@
+extern alias stub;
 using System;
 using System.IO;
 using System.Linq;
@@ -24,7 +25,7 @@ public class ServiceTests : IDisposable
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         string address = "http://127.0.0.1:" + port + "/PublicProtectionService";
-        _host = ProtectionServiceStub.ProtectionService.Open(address, _dataFile);
+        _host = stub::ProtectionServiceStub.ProtectionService.Open(address, _dataFile);
         _settings = new GlobalSettings(address, 1);
     }
 
