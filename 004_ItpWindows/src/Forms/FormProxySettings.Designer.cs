@@ -75,7 +75,7 @@ namespace ItpWindows.Forms
             switch (proxyType)
             {
                 case ProxyType.PacProxyHost:
-                    ProxyHost host = ProxyHostCatalog.GetProxyHost();
+                    var host = ValraVel.Services.IeProxyService.GetProxyHost();
                     this.tbProxyAddress.Text = host.Address;
                     this.nudProxyPort.Value = host.Port;
                     this.tbUsername.Text = string.Empty;
