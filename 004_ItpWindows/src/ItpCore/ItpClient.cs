@@ -173,10 +173,10 @@ namespace ItpCore
             try
             {
                 using (var client = new WebClient())
-                    lines = Encoding.UTF8.GetString(client.UploadValues(_options.LicenseServer.TrimEnd('/') + "/" + action, form))
+                    lines = Encoding.UTF8.GetString(client.UploadValues(new Uri(new Uri(_options.LicenseServer), action), form))
                         .Replace("\r", "").Split('\n');
             }
-            catch (Exception ex) when (ex is WebException || ex is ArgumentException || ex is NullReferenceException)
+            catch (Exception ex) when (ex is WebException || ex is UriFormatException)
             {
                 return Tuple.Create((T)Enum.Parse(typeof(T), "ConnectionFailed"), ex.Message, new string[0]);
             }

@@ -45,7 +45,7 @@ namespace ItpCore.Services
     {
         public static ProjectOptionsManualProtection CreateDefault(PlatformType p, ProtectionScheme x)
         {
-            return new ProjectOptionsManualProtection { PlatformType = p, ProtectionScheme = x };
+            return new ProjectOptionsManualProtection { PlatformType = p, ProtectionScheme = x, LicenseServer = string.Empty };
         }
     }
 
