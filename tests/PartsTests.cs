@@ -124,7 +124,7 @@ public class PartsTests
         Assert.Equal(new Size(30, 40), (Size)bounds);
         Assert.Equal(new Rectangle(10, 20, 30, 40), (Rectangle)bounds);
 
-        var project = new ItProject(null, "Editor", "Editor", Guid.NewGuid());
+        var project = new ItProject(null, "Editor", Guid.NewGuid());
         Assert.Equal(Path.Combine(ItpCommon.Constants.Folders.GetProject_ModulesAutomatic("Editor"), "m.dll"),
             ProjectModulePaths.GetModulePath(project, new ProjectModule { FileName = "m.dll" }));
 

@@ -169,7 +169,8 @@ namespace ItpCore.Services
 
         public bool ParseArgs()
         {
-            return Activate() || ShowVersion() || (_args.Length == 2 && Is("-register")) || (_args.Length == 3 && Is("-renew"));
+            string x, y;
+            return Activate() || ShowVersion() || Register(out x) || RenewLicense(out x, out y);
         }
 
         public bool Activate()

@@ -14,18 +14,16 @@ namespace ValraVel.Project
         private readonly Guid _publicId;
         private readonly ProjectSettings _settings = new ProjectSettings();
         private string _name;
-        private string _productName;
         private ProjectStatus _status;
         private DateTime _timeLogged;
 
         [NonSerialized]
         private ProjectManager _manager;
 
-        public ItProject(ProjectManager manager, string name, string productName, Guid publicId)
+        public ItProject(ProjectManager manager, string name, Guid publicId)
         {
             _manager = manager;
             _name = name;
-            _productName = productName;
             _publicId = publicId;
         }
 
@@ -60,7 +58,6 @@ namespace ValraVel.Project
         public void SetDetails(ProjectShortDetails p)
         {
             _name = p.ProjectName;
-            _productName = p.ProductName;
             _status = p.Status;
             _settings.Purchases.Update(p);
             _settings.Support.SupportType = p.PopupSupportType;

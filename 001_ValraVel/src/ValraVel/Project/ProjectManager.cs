@@ -66,7 +66,7 @@ namespace ValraVel.Project
         /// </summary>
         public bool GetPossibleProject(string name, string productName, Guid publicId, out ItProject x)
         {
-            x = new ItProject(this, name, productName, publicId);
+            x = new ItProject(this, name, publicId);
             lock (_projects)
                 _projects.Add(x);
             return true;
