@@ -55,7 +55,7 @@ public class AccountsTests
         var loaded = Load();
         Assert.Equal(new[] { "amy", "zed" }, loaded.GetAccounts().Select(a => a.GetLogin()));
         Assert.Equal("zedpass", loaded.GetAccounts()[1].GetPassword());
-        Assert.Equal(1, loaded.GetDefaultLogin());
+        Assert.Equal("amy", loaded.GetAccounts()[loaded.GetDefaultLogin()].GetLogin());
     }
 
     [Fact]

@@ -171,7 +171,11 @@ namespace ValraVel.Project
             if (p == null)
                 return false;
 
+            AccountItem defaultItem = p._iDefaultLogin >= 0 && p._iDefaultLogin < p._listAccounts.Count
+                ? p._listAccounts[p._iDefaultLogin] : null;
             p.GetAccounts().Sort(new AccountNameComparer());
+            if (defaultItem != null)
+                p._iDefaultLogin = p._listAccounts.IndexOf(defaultItem);
 
             // start working thread
             p.StartBackgroundSync();
