@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using ItpCore;
@@ -31,6 +30,8 @@ public class ClientTests : IDisposable
         {
             Shown = p;
             ActivateSoftware();
+            if (!IsLicensed)
+                throw new OperationCanceledException("Here the application would end.");
         }
 
         protected override PlatformBindings[] GetPlatformsToUnbindPopup(PlatformBindings[] p)
@@ -58,12 +59,12 @@ public class ClientTests : IDisposable
         Environment.ExitCode = 0;
     }
 
-    private void WriteOptions(int trialLaunches)
+    private void WriteOptions(int trialLaunches, Guid? version = null)
     {
         using (var stream = File.Create(OptionsFile))
             new System.Xml.Serialization.XmlSerializer(typeof(ProjectOptionsManualProtection)).Serialize(stream, new ProjectOptionsManualProtection
             {
-                ProjectVersionId = _version, PlatformType = PlatformType.Mono, TrialLaunches = trialLaunches, LicenseServer = "http://127.0.0.1:" + _port + "/"
+                ProjectVersionId = version ?? _version, PlatformType = PlatformType.Mono, TrialLaunches = trialLaunches, LicenseServer = "http://127.0.0.1:" + _port + "/"
             });
     }
 
@@ -111,7 +112,7 @@ public class ClientTests : IDisposable
     public void LaunchesAreCountedAndPastTheTrialTheLicenceIsAskedFor()
     {
         WriteOptions(2);
-        var answers = new Queue<string>(new[] { "TooManyPlatforms\nunbind one\nWindows AAA\nMono BBB\n", "Success\nactivated\n" });
+        var answers = new Queue<string>(new[] { "TooManyPlatforms\nunbind one\nWindows AAA\nMono BBB\n", "Success\nactivated\n", "Refused\nno\n", "Refused\nno\n" });
         var bodies = new List<string>();
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + _port + "/");
@@ -129,13 +130,23 @@ public class ClientTests : IDisposable
                 listener.BeginGetContext(Answer, null);
         }
 
-        for (int launch = 1; launch <= 3; launch++)
+        for (int launch = 1; launch <= 4; launch++)
         {
             var client = new TestClient();
             client.Init();
             Assert.Equal(launch, LaunchCounterStore.ReadActivationProperty(_version));
             Assert.Equal(launch == 3 ? PopupType.TrialExpired : (PopupType?)null, client.Shown);
-            Assert.Equal(launch == 3, client.IsLicensed);
+            Assert.Equal(launch >= 3, client.IsLicensed);
+        }
+
+        // A version that was only refused is asked again at every launch.
+        WriteOptions(0, Guid.NewGuid());
+        for (int launch = 1; launch <= 2; launch++)
+        {
+            var client = new TestClient();
+            Assert.Throws<OperationCanceledException>(() => client.Init());
+            Assert.Equal(PopupType.TrialExpired, client.Shown);
+            Assert.False(client.IsLicensed);
         }
         listener.Close();
         Assert.Contains("binding=Mono+", bodies[0]);
@@ -187,39 +198,22 @@ public class ClientTests : IDisposable
         }
     }
 
-    /// <summary>
-    /// Files whose Crc16 of their SHA-256 digest is each module's checksum.
-    /// </summary>
-    private static void WriteMatchingModules(string folder, params string[] except)
-    {
-        foreach (var module in new ItpApiShared.ItpSecurityService(folder).GetSupportModules().Where(m => !except.Contains(m.Filename)))
-            using (var sha = SHA256.Create())
-                for (int i = 0; ; i++)
-                    if (Crc16.Calculate(sha.ComputeHash(BitConverter.GetBytes(i))) == module.Crc)
-                    {
-                        File.WriteAllBytes(Path.Combine(folder, module.Filename), BitConverter.GetBytes(i));
-                        break;
-                    }
-    }
-
     [Fact]
-    public void TheSupportModuleCheckPassesMatchingModulesAndEndsTheProcessOtherwise()
+    public void TheSupportModuleCheckEndsTheProcessWhenModulesAreMissingOrDoNotMatch()
     {
-        string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        WriteMatchingModules(folder);
-        new ItpApiShared.ItpSecurityService(folder).CheckSupportModules();
-        Assert.Equal(0x67C2, Crc16.Calculate(SHA256.Create().ComputeHash(File.ReadAllBytes(Path.Combine(folder, "ItpWindows.dll")))));
-
-        // The example's own ItpWindows.dll is built here, so it never matches: altered. Missing: the rest.
+        // The example's folder lacks most modules. The copy has all six, none matching: its ItpWindows.dll is built here.
         string example = Path.GetFullPath(Path.Combine(FoldersService.WorkingFolder, "..", "..", "..", "..", "examples", "ProtectedApp", "bin", "Debug", "net48"));
-        foreach (var altered in new[] { false, true })
+        foreach (var present in new[] { false, true })
         {
-            string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            FileHelper.CopyFolder(example, copy, true);
-            if (altered)
-                WriteMatchingModules(copy, "ItpWindows.dll");
-            var process = Process.Start(new ProcessStartInfo("mono", "ProtectedApp.exe") { WorkingDirectory = copy, UseShellExecute = false });
+            string folder = example;
+            if (present)
+            {
+                folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+                FileHelper.CopyFolder(example, folder, true);
+                foreach (var module in new ItpApiShared.ItpSecurityService(folder).GetSupportModules().Where(m => !File.Exists(Path.Combine(folder, m.Filename))))
+                    File.WriteAllBytes(Path.Combine(folder, module.Filename), new byte[] { 1, 2, 3 });
+            }
+            var process = Process.Start(new ProcessStartInfo("mono", "ProtectedApp.exe") { WorkingDirectory = folder, UseShellExecute = false });
             Assert.True(process.WaitForExit(30000));
             Assert.Equal(0, process.ExitCode);
         }

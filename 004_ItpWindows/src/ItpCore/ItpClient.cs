@@ -71,9 +71,13 @@ namespace ItpCore
         }
 
         /// <summary>
-        /// True once the licence server granted a licence in this run.
+        /// True once the licence server granted a licence to this project version, in this run or
+        /// an earlier one.
         /// </summary>
-        public bool IsLicensed { get; private set; }
+        public bool IsLicensed
+        {
+            get { return LaunchCounterStore.IsLicensed(ProjectVersionId); }
+        }
 
         public abstract bool IsVirtualMachine();
         protected abstract ProjectOptionsManualProtection CreateDefault();
@@ -102,14 +106,14 @@ namespace ItpCore
         }
 
         /// <summary>
-        /// Counts this launch; past the trial launches the popup asks for the licence, and without
-        /// one the application ends.
+        /// Counts this launch; past the trial launches without a licence the popup asks for one,
+        /// and without one the application ends.
         /// </summary>
         private void CheckLicense()
         {
             int launches = LaunchCounterStore.ReadActivationProperty(ProjectVersionId) + 1;
             SaveLaunchesCounter(ProjectVersionId, launches);
-            if (launches <= _options.TrialLaunches)
+            if (launches <= _options.TrialLaunches || IsLicensed)
                 return;
             ShowPopup(PopupType.TrialExpired);
             if (!IsLicensed)
@@ -136,7 +140,8 @@ namespace ItpCore
                     response = Send<ClientActivationResponseCode>("activate", form);
                 }
             }
-            IsLicensed |= response.Item1 == ClientActivationResponseCode.Success;
+            if (response.Item1 == ClientActivationResponseCode.Success)
+                LaunchCounterStore.SetLicensed(ProjectVersionId);
             ConsoleHost.SetExitCode((int)response.Item1);
             return new ActivationResponse { ResponseCode = response.Item1, Message = response.Item2 };
         }
@@ -147,7 +152,8 @@ namespace ItpCore
             {
                 { "projectVersion", ProjectVersionId.ToString() }, { "data", data }
             });
-            IsLicensed |= response.Item1 == ClientRegistrationResponseCode.Success;
+            if (response.Item1 == ClientRegistrationResponseCode.Success)
+                LaunchCounterStore.SetLicensed(ProjectVersionId);
             ConsoleHost.SetExitCode((int)response.Item1);
             return new RegistrationResponse { ResponseCode = response.Item1, Message = response.Item2 };
         }

@@ -50,12 +50,13 @@ namespace ItpCore.Services
     }
 
     /// <summary>
-    /// The launches of each project version, in the current user's registry (Mono keeps it in
-    /// its own files).
+    /// The launches of each project version, and the versions granted a licence, in the current
+    /// user's registry (Mono keeps it in its own files).
     /// </summary>
     public static class LaunchCounterStore
     {
         private const string KeyName = @"Software\ItpCore\Launches";
+        private const string LicensedKeyName = @"Software\ItpCore\Licensed";
 
         public static void WriteActivationProperty(Guid p, int x)
         {
@@ -67,6 +68,18 @@ namespace ItpCore.Services
         {
             using (var key = Registry.CurrentUser.OpenSubKey(KeyName))
                 return key == null ? 0 : (int)key.GetValue(p.ToString(), 0);
+        }
+
+        public static void SetLicensed(Guid p)
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(LicensedKeyName))
+                key.SetValue(p.ToString(), 1, RegistryValueKind.DWord);
+        }
+
+        public static bool IsLicensed(Guid p)
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(LicensedKeyName))
+                return key != null && (int)key.GetValue(p.ToString(), 0) == 1;
         }
     }
 
