@@ -21,7 +21,7 @@ public class AccountsTests
     private static AccountsManager Load()
     {
         AccountsManager x;
-        AccountsManager.LoadAccounts(out x);
+        Assert.True(AccountsManager.LoadAccounts(out x));
         return x;
     }
 
@@ -81,6 +81,11 @@ public class AccountsTests
         var manager = Load();
         Assert.Empty(manager.GetAccounts());
         Assert.Equal(-1, manager.GetDefaultLogin());
+
+        // Only the program's own types are read back: another program's object is no accounts file.
+        using (var file = File.Create(AccountsFile))
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, new System.Collections.Hashtable { { "a", 1 } });
+        Assert.Empty(Load().GetAccounts());
         File.Delete(AccountsFile);
     }
 }

@@ -124,6 +124,10 @@ public class SkinTests
         repository.RestoreSkin(catchedDevelop, schema, "Base");
         Assert.Equal("c.html", File.ReadAllText(Path.Combine(_root, "popups", "Base", "c.html")));
         Assert.False(File.Exists(Path.Combine(develop, "extra.js")));
+        // A skin that the schema does not hold is kept.
+        MakeSkin("Local", "l.html");
+        repository.RestoreSkin(catchedDevelop, schema, "Local");
+        Assert.True(File.Exists(Path.Combine(_root, "popups", "Local", "l.html")));
 
         Assert.False(repository.ImportSkin(Path.Combine(_root, "nothing")));
         string import = _root + "-import";

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 
@@ -14,6 +16,7 @@ public sealed class BinarySerializer
             using(FileStream fs=new FileStream(p, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf=new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                bf.Binder=new OwnTypesBinder();
                 x=bf.Deserialize(fs);
                 fs.Close();
             }
@@ -66,6 +69,7 @@ public sealed class BinarySerializer
     public static bool DeserializeFromBytes(byte[] p, out object x){
         x=null;
         System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf=new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        bf.Binder=new OwnTypesBinder();
 
         MemoryStream st=new MemoryStream(p);
 
@@ -77,5 +81,28 @@ public sealed class BinarySerializer
         }
         st.Close();
         return true;
+    }
+
+    // при десериализации допускаются только типы этой программы и системные типы, которые они хранят
+    private sealed class OwnTypesBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type t=Type.GetType(typeName+", "+assemblyName);
+            if(t==null || !IsOwn(t))
+                throw new System.Runtime.Serialization.SerializationException(typeName);
+            return t;
+        }
+
+        private static bool IsOwn(Type t)
+        {
+            if(t.IsArray)
+                return IsOwn(t.GetElementType());
+            if(t.IsGenericType)
+                return (t.GetGenericTypeDefinition()==typeof(List<>) || t.GetGenericTypeDefinition()==typeof(Nullable<>))
+                    && t.GetGenericArguments().All(IsOwn);
+            return t.Assembly==typeof(BinarySerializer).Assembly || t.IsPrimitive
+                || t==typeof(string) || t==typeof(DateTime) || t==typeof(Guid) || t==typeof(decimal);
+        }
     }
 }

@@ -29,10 +29,12 @@ public sealed class PopupSettingsFile
     public bool Save(PopupWindowSettings p)
     {
         // The file's previous last-write time is restored after saving, so changing the size does
-        // not alter the file's timestamp.
+        // not alter the file's timestamp. A new file keeps the time it was written.
+        var existed = File.Exists(_filePath);
         var last = File.GetLastWriteTime(_filePath);
         var result = XmlSettingsSupport.Save(_filePath, XmlSerializer, p);
-        File.SetLastWriteTime(_filePath, last);
+        if (existed)
+            File.SetLastWriteTime(_filePath, last);
         return result;
     }
 }

@@ -247,11 +247,12 @@ public sealed class SkinRepository
 
     /// <summary>
     /// Replaces the skin folder from schema\codeIndex, then replaces the develop folder from
-    /// credentialsPath. Deletion precedes each copy so stale files do not remain.
+    /// credentialsPath. Deletion precedes each copy so stale files do not remain. Does nothing when
+    /// schema\codeIndex is missing.
     /// </summary>
     public void RestoreSkin(string credentialsPath, string schema, string codeIndex)
     {
-        if (!Directory.Exists(schema))
+        if (!Directory.Exists(Path.Combine(schema, codeIndex)))
             return;
 
         string fromDir = Path.Combine(schema, codeIndex);

@@ -84,9 +84,12 @@ namespace ValraVel.Project
         /// <param name="p">аккаунт</param>
         public bool AddAccount(AccountItem p)
         {
-            if (GetAccounts().IndexOf(p)>=0)
-                return false;
-            GetAccounts().Add(p);
+            lock (_listAccounts)
+            {
+                if (GetAccounts().IndexOf(p)>=0)
+                    return false;
+                GetAccounts().Add(p);
+            }
             SaveChanges();
             return true;
         } 
@@ -97,10 +100,13 @@ namespace ValraVel.Project
         /// <param name="p">аккаунт</param>
         public bool RemoveAccount(AccountItem p)
         {
-            int index = _listAccounts.IndexOf(p);
-            if (index <0)
-                return false;
-            GetAccounts().RemoveAt(index);
+            lock (_listAccounts)
+            {
+                int index = _listAccounts.IndexOf(p);
+                if (index <0)
+                    return false;
+                GetAccounts().RemoveAt(index);
+            }
             SaveChanges();
 			return true;
         }
@@ -180,7 +186,7 @@ namespace ValraVel.Project
             // start working thread
             p.StartBackgroundSync();
 
-            return false;
+            return true;
         }
 
         public void StartBackgroundSync()
@@ -198,11 +204,12 @@ namespace ValraVel.Project
             if (!_unitOfLogonWork.IsReady())
                 return true;
 
-            foreach (var item in _listAccounts)
-            {
-                if (item.IsDirty())
-                    return true;
-            }
+            lock (_listAccounts)
+                foreach (var item in _listAccounts)
+                {
+                    if (item.IsDirty())
+                        return true;
+                }
             return false;
         }
 
@@ -213,10 +220,13 @@ namespace ValraVel.Project
                 // wait and listen to a command
                 if (!IsUpdateStarted())
                     continue;
-                Save(this);
-                foreach (var item in _listAccounts)
+                lock (_listAccounts)
                 {
-                    item.SaveIfDirty();
+                    Save(this);
+                    foreach (var item in _listAccounts)
+                    {
+                        item.SaveIfDirty();
+                    }
                 }
 
                 _unitOfLogonWork.Stop();
@@ -661,6 +671,7 @@ namespace ValraVel.Project
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message, ex.Source);
+                    return false;
                 }
 
                 return true;
@@ -826,15 +837,16 @@ namespace ValraVel.Project
                 if (_statusChanged!=null) 
                     _statusChanged(_updatingAllProjInfoThread.GetName(), AppAssets.GetConnToServStr(), 2);
 
-                UpdateAllProjectInfos(0);
+                bool fUpdated = UpdateAllProjectInfos(0);
 
                 if (_editedTheProgresses != null) 
                     _editedTheProgresses(_updatingAllProjInfoThread.GetName(), null);
 
-                SetTimeLastInfoUpdate(DateTime.Now);
+                if (fUpdated)
+                    SetTimeLastInfoUpdate(DateTime.Now);
             }
 
-            private void UpdateAllProjectInfos(int iterator)
+            private bool UpdateAllProjectInfos(int iterator)
             {
                 ProjectShortDetails[] serverDetSet;
                 bool fIsNewAdded;
@@ -855,7 +867,7 @@ namespace ValraVel.Project
                 {
                     if (!_updatingAllProjInfoThread.CheckIfSomeoneRequestSuspension())
                         MessageBox.Show(ex.Message, AppAssets.GetInconsistentWorkWithServ());
-                    return;
+                    return false;
                 }
 
                 // готовим почву для синхронизации
@@ -889,6 +901,7 @@ namespace ValraVel.Project
                     Thread.Sleep(2000);
                 }
 
+                return true;
             }
 
             private bool UpdateOneProject(ProjectShortDetails localMachProjIdsArray)
@@ -897,11 +910,12 @@ namespace ValraVel.Project
                     _synchronizedTheProgresses(String.Format(AppAssets.GetSynchroProcStr(), localMachProjIdsArray.ProjectName), 2);
 
                 ItProject p;
+                bool fChanges = false;
 
                 if (GetProjectManager().GetOwner().TryGetProject(localMachProjIdsArray.PublicId, out p))
                 // Обновляем информацию по проекту
                 {
-                    bool fChanges =
+                    fChanges =
                         String.CompareOrdinal(p.GetName(), localMachProjIdsArray.ProjectName) !=0 ||
                         p.GetStatus() != localMachProjIdsArray.Status;
 
@@ -928,6 +942,7 @@ namespace ValraVel.Project
                         localMachProjIdsArray.ProductName,
                         localMachProjIdsArray.PublicId, out gotit))
                     {// если нашли в проектах в пуле возможностей
+                        fChanges = true;
 
                         gotit.SetStatus(localMachProjIdsArray.Status);
                         gotit.SetDetails(localMachProjIdsArray);
@@ -945,7 +960,7 @@ namespace ValraVel.Project
                 }
 
                 GetProjectManager().NotifyThatAccountDetailsChanged();
-                return true;
+                return fChanges;
             }
 
             public bool TryGetProject(Guid p, out ItProject x)

@@ -48,7 +48,7 @@ namespace ValraVel.Bo.Settings
         {
             get
             {
-                return new Uri( WebAddress );
+                return new UriBuilder( Uri.UriSchemeHttp, Address, Port ).Uri;
             }
         }
     }
