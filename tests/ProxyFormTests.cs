@@ -60,11 +60,11 @@ public class ProxyFormTests
         {
             Field<RadioButton>(form, "rbProxyHttps").Checked = true;
             Assert.True(Field<TextBox>(form, "tbUsername").Enabled);
-            Field<NumericUpDown>(form, "nudProxyPort").Value = 3129;
+            Field<NumericUpDown>(form, "nudProxyPort").Value = 65535;
         });
         Assert.Equal(ProxyType.HttpsProxy, custom.ProxyType);
         Assert.Equal("proxy.corp", custom.Host.Address);
-        Assert.Equal(3129, custom.Host.Port);
+        Assert.Equal(65535, custom.Host.Port);
         Assert.Equal("joe", custom.Username);
         Assert.Equal(3128, Original.Host.Port);
     }

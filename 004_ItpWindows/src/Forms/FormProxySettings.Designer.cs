@@ -127,7 +127,7 @@ namespace ItpWindows.Forms
                 Host = this.GetProxyHostForm(),
                 UseAuthentication = this.cbUseAuthentication.Checked,
                 Username = this.tbUsername.Text.Trim(),
-                Password = this.tbPassword.Text.Trim()
+                Password = this.tbPassword.Text
             });
             this.DialogResult = DialogResult.OK;
         }
@@ -276,7 +276,7 @@ namespace ItpWindows.Forms
             // 
             resources.ApplyResources(this.nudProxyPort, "nudProxyPort");
             this.nudProxyPort.Maximum = new decimal(new int[] {
-            9999,
+            65535,
             0,
             0,
             0});
