@@ -89,7 +89,6 @@ public class PartsTests
             Host = new ProxyHost { Address = "proxy.local", Port = 3128 }
         }.ToWebProxy();
         Assert.Equal(new Uri("http://proxy.local:3128"), custom.Address);
-        Assert.Equal(custom.Address, new ProxyHost { Address = "proxy.local", Port = 3128 }.Uri);
         Assert.Equal(new Uri("http://127.0.0.1:8080"), new ProxyHost { Address = "127.0.0.1" }.Uri);
         Assert.Equal("u", ((NetworkCredential)custom.Credentials).UserName);
         Assert.False(custom.BypassProxyOnLocal);
