@@ -1,15 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization;
-using System.Security.Cryptography;
-
-public sealed class Md5Hasher
-{
-    readonly MD5CryptoServiceProvider md5 =
-        new MD5CryptoServiceProvider();
-
-    public byte[] ComputeHash(byte[] data) => md5.ComputeHash(data);
-}
 
 internal sealed class ContractSerializer
 {
