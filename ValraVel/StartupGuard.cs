@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -13,7 +12,7 @@ internal sealed class StartupGuard
 {
     private const int WM_COPYDATA = 0x004A;
 
-    private static Mutex app;
+    private static Mutex _mutex;
 
     public StartupGuard()
     {
@@ -25,12 +24,10 @@ internal sealed class StartupGuard
     /// </summary>
     public static Boolean EnsureSingleInstance(Boolean p)
     {
-        StringBuilder uniqueLink = new StringBuilder();
-        uniqueLink.Append(Application.ProductName);
         Boolean createdNew;
         // The mutex is kept in a static field so it stays alive for the whole process and other
         // instances keep seeing it.
-        app = new Mutex(false, uniqueLink.ToString(), out createdNew);
+        _mutex = new Mutex(false, Application.ProductName, out createdNew);
         if (createdNew == true)
             return false;
 
@@ -52,10 +49,10 @@ internal sealed class StartupGuard
                 {
                     // A minimized window is restored with show command 9; otherwise it is just
                     // brought to the front.
-                    if (ConsoleHelper.IsIconic(process.MainWindowHandle))
-                        ConsoleHelper.ShowWindow(process.MainWindowHandle, (short)9);
+                    if (User32.IsIconic(process.MainWindowHandle))
+                        User32.ShowWindow(process.MainWindowHandle, 9);
                     else
-                        ConsoleHelper.SetForegroundWindow(process.MainWindowHandle);
+                        User32.SetForegroundWindow(process.MainWindowHandle);
 
                     String[] args = Environment.GetCommandLineArgs();
                     // Forwards only a single argument, and only when it contains the project
@@ -71,19 +68,19 @@ internal sealed class StartupGuard
                             {
                                 messagePtr = Marshal.StringToHGlobalAnsi(fileToLoad);
 
-                                HandleRecord copyDataStruct = new HandleRecord();
-                                copyDataStruct.Index = 0;
-                                // Count is the character count, which equals the ANSI byte count
+                                CopyDataStruct copyDataStruct = new CopyDataStruct();
+                                copyDataStruct.dwData = 0;
+                                // cbData is the character count, which equals the ANSI byte count
                                 // only for single-byte characters; no terminator is included.
-                                copyDataStruct.Count = fileToLoad.Length;
-                                copyDataStruct.Target = messagePtr;
+                                copyDataStruct.cbData = fileToLoad.Length;
+                                copyDataStruct.lpData = messagePtr;
 
-                                copyDataStructPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(HandleRecord)));
+                                copyDataStructPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
                                 Marshal.StructureToPtr(copyDataStruct, copyDataStructPtr, false);
 
                                 // SendMessage blocks until the receiver handles WM_COPYDATA, so
                                 // both buffers stay valid until they are freed below.
-                                ConsoleHelper.SendMessage(process.MainWindowHandle, WM_COPYDATA, 0, copyDataStructPtr);
+                                User32.SendMessage(process.MainWindowHandle, WM_COPYDATA, 0, copyDataStructPtr);
                             }
                             finally
                             {

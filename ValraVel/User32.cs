@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// user32 calls that bring a running instance's window forward and hand it a message.
 /// </summary>
-public static class ConsoleHelper
+public static class User32
 {
     [DllImport("user32.dll")]
     public static extern bool IsIconic(IntPtr hWnd);
@@ -20,12 +20,12 @@ public static class ConsoleHelper
 }
 
 /// <summary>
-/// The COPYDATASTRUCT of WM_COPYDATA: Index is dwData, Count is cbData, Target is lpData.
+/// The COPYDATASTRUCT of WM_COPYDATA.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-public struct HandleRecord
+public struct CopyDataStruct
 {
-    public int Index;
-    public int Count;
-    public IntPtr Target;
+    public int dwData;
+    public int cbData;
+    public IntPtr lpData;
 }
