@@ -70,7 +70,7 @@ public sealed class SettingsForm : Form
     #endregion
     #region Private Methods
 
-    private void bnBrowseBuyNow_Click(object p, EventArgs x)
+    private void bnBrowsePurchase_Click(object p, EventArgs x)
     {
         DefaultBrowser.OpenUrl(_project.GetSettings().Purchases.Licenses);
     }
@@ -110,14 +110,14 @@ public sealed class SettingsForm : Form
         {
             // Detached while SelectedIndex is set, so the change handler does not run and force
             // numRegValue to 1; the saved count is restored a few lines below.
-            comboRegType.SelectedIndexChanged -= WhenRegPopupOptionChange;
+            comboRegType.SelectedIndexChanged -= comboRegType_SelectedIndexChanged;
             comboRegType.SelectedIndex = (int)_project.GetSettings().ShowRegistrationType.Value;
 
-            comboRegType.SelectedIndexChanged += WhenRegPopupOptionChange;
+            comboRegType.SelectedIndexChanged += comboRegType_SelectedIndexChanged;
 
             // Called directly because the handler was detached: this still shows or hides
             // numRegValue and lbMinutes for the loaded type.
-            WhenRegPopupOptionChange(_project.GetSettings().ShowRegistrationType.Value);
+            UpdateRegValueVisibility(_project.GetSettings().ShowRegistrationType.Value);
         }
 
 		// Must run after the visibility update above, or the value would be overwritten by the
@@ -133,7 +133,7 @@ public sealed class SettingsForm : Form
 		tbWebPage.Text = _project.GetSettings().Support.WebPage;
         tbWebPage.Enabled = rbWeb.Checked;
 }
-    private void When_popup_changes(object p, EventArgs x)
+    private void bnOk_Click(object p, EventArgs x)
     {
         // The casts expect combo indexes to match the enum order. An index of -1, meaning nothing
         // selected, is stored as is.
@@ -166,18 +166,18 @@ public sealed class SettingsForm : Form
 		DialogResult = DialogResult.OK;
     }
 
-    private void cancelButton_Click(object p, EventArgs x) => DialogResult = DialogResult.Cancel;
+    private void bnCancel_Click(object p, EventArgs x) => DialogResult = DialogResult.Cancel;
 
     #endregion
     /// <summary>
     /// Runs only when the user changes the registration type: the count-based types start again at
     /// 1. The other types keep their value, but it is hidden and not saved.
     /// </summary>
-    private void WhenRegPopupOptionChange(object p, EventArgs x)
+    private void comboRegType_SelectedIndexChanged(object p, EventArgs x)
     {
-        var selectedRow = (ShowRegistrationPopupType)comboRegType.SelectedIndex;
+        var selectedType = (ShowRegistrationPopupType)comboRegType.SelectedIndex;
 
-        switch (selectedRow)
+        switch (selectedType)
         {
             case ShowRegistrationPopupType.AfterNthTrialDayExpired:
                 numRegValue.Value = 1;
@@ -191,14 +191,14 @@ public sealed class SettingsForm : Form
 
         }
 
-        WhenRegPopupOptionChange(selectedRow);
+        UpdateRegValueVisibility(selectedType);
     }
 
     /// <summary>
     /// Shows the count box and its unit label only for the two count-based types. The label text
     /// differs between days and runs.
     /// </summary>
-    private void WhenRegPopupOptionChange(ShowRegistrationPopupType p)
+    private void UpdateRegValueVisibility(ShowRegistrationPopupType p)
     {
         switch (p)
         {
@@ -289,7 +289,7 @@ public sealed class SettingsForm : Form
         ((ISupportInitialize)numAutoCloseMins).BeginInit();
         SuspendLayout();
         // bnBrowseRenewals
-        bnBrowseRenewals.Image = (Image)AppAssets.GetBrowseImage();
+        bnBrowseRenewals.Image = AppAssets.GetBrowseImage();
         bnBrowseRenewals.ImeMode = ImeMode.NoControl;
         bnBrowseRenewals.Location = new Point(520, 95);
         bnBrowseRenewals.Name = ResourceStrings.Decode(-450036027);
@@ -298,14 +298,14 @@ public sealed class SettingsForm : Form
         bnBrowseRenewals.UseVisualStyleBackColor = true;
         bnBrowseRenewals.Click += bnBrowseRenewals_Click;
         // bnBrowsePurchase
-        bnBrowsePurchase.Image = (Image)AppAssets.GetBrowseImage();
+        bnBrowsePurchase.Image = AppAssets.GetBrowseImage();
         bnBrowsePurchase.ImeMode = ImeMode.NoControl;
         bnBrowsePurchase.Location = new Point(520, 33);
         bnBrowsePurchase.Name = ResourceStrings.Decode(-450039516);
         bnBrowsePurchase.Size = new Size(24, 24);
         bnBrowsePurchase.TabIndex = 2;
         bnBrowsePurchase.UseVisualStyleBackColor = true;
-        bnBrowsePurchase.Click += bnBrowseBuyNow_Click;
+        bnBrowsePurchase.Click += bnBrowsePurchase_Click;
         // tbRenewalsLink
         tbRenewalsLink.Location = new Point(36, 95);
         tbRenewalsLink.Name = ResourceStrings.Decode(-450039547);
@@ -485,7 +485,7 @@ public sealed class SettingsForm : Form
         bnCancel.TabIndex = 5;
         bnCancel.Text = ResourceStrings.Decode(-450035943);
         bnCancel.UseVisualStyleBackColor = true;
-        bnCancel.Click += cancelButton_Click;
+        bnCancel.Click += bnCancel_Click;
         // bnOk
         bnOk.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         bnOk.Location = new Point(433, 562);
@@ -494,7 +494,7 @@ public sealed class SettingsForm : Form
         bnOk.TabIndex = 4;
         bnOk.Text = ResourceStrings.Decode(-450035842);
         bnOk.UseVisualStyleBackColor = true;
-        bnOk.Click += When_popup_changes;
+        bnOk.Click += bnOk_Click;
         // grpBoxPopup
         grpBoxPopup.Controls.Add(rbRegOnFailStartup);
         grpBoxPopup.Controls.Add(rbRegOnEveryStartup);
@@ -576,7 +576,7 @@ public sealed class SettingsForm : Form
         comboRegType.Name = ResourceStrings.Decode(-450038632);
         comboRegType.Size = new Size(172, 22);
         comboRegType.TabIndex = 1;
-        comboRegType.SelectedIndexChanged += WhenRegPopupOptionChange;
+        comboRegType.SelectedIndexChanged += comboRegType_SelectedIndexChanged;
         // comboActType
         comboActType.DropDownStyle = ComboBoxStyle.DropDownList;
         comboActType.FormattingEnabled = true;

@@ -59,7 +59,7 @@ public class SettingsFormTests
             Field<ComboBox>(form, "comboRegType").SelectedIndex = (int)ShowRegistrationPopupType.AfterNthTrialRun;
             Field<NumericUpDown>(form, "numRegValue").Value = 5;
             Field<RadioButton>(form, "rbRegOnFailStartup").Checked = true;
-            Handler(form, "When_popup_changes", EventArgs.Empty);
+            Handler(form, "bnOk_Click", EventArgs.Empty);
             Assert.Equal(DialogResult.OK, form.DialogResult);
         }
 
@@ -78,7 +78,7 @@ public class SettingsFormTests
             Assert.Equal(5, Field<NumericUpDown>(form, "numRegValue").Value);
             Field<CheckBox>(form, "cbUseTopMostFlag").Checked = false;
             Field<NumericUpDown>(form, "numAutoCloseMins").Value = 20;
-            Handler(form, "cancelButton_Click", EventArgs.Empty);
+            Handler(form, "bnCancel_Click", EventArgs.Empty);
             Assert.Equal(DialogResult.Cancel, form.DialogResult);
         }
         Assert.True(settings.UseTopMostFlag.Value);
