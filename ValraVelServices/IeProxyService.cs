@@ -9,7 +9,7 @@ namespace ValraVel.Services
     {
         public static IeProxyHost GetProxyHost()
         {
-            IntPtr intPtr = IntPtr.Zero;
+            IntPtr buffer = IntPtr.Zero;
             // Kept when the proxy pointer is null, the text has no colon, or the port fails to
             // parse.
             IeProxyHost result = new IeProxyHost(string.Empty, 8080);
@@ -19,31 +19,31 @@ namespace ValraVel.Services
                 // This call passes no buffer and is made only to learn the required size in
                 // dwBufferLength; any last error other than 122 returns an empty host.
                 WindowsAPI.InternetQueryOption(IntPtr.Zero, 38, IntPtr.Zero, ref dwBufferLength);
-                if ((int)Marshal.GetLastWin32Error() != 122)
+                if (Marshal.GetLastWin32Error() != 122)
                 {
                     return new IeProxyHost();
                 }
-                intPtr = Marshal.AllocCoTaskMem(dwBufferLength);
-                if (intPtr == IntPtr.Zero)
+                buffer = Marshal.AllocCoTaskMem(dwBufferLength);
+                if (buffer == IntPtr.Zero)
                 {
                     return new IeProxyHost();
                 }
-                if (WindowsAPI.InternetQueryOption(IntPtr.Zero, 38, intPtr, ref dwBufferLength))
+                if (WindowsAPI.InternetQueryOption(IntPtr.Zero, 38, buffer, ref dwBufferLength))
                 {
-                    INTERNET_PROXY_INFO internet_PROXY_INFO = (INTERNET_PROXY_INFO)Marshal.PtrToStructure(intPtr, typeof(INTERNET_PROXY_INFO));
-                    if (internet_PROXY_INFO.proxy != IntPtr.Zero)
+                    INTERNET_PROXY_INFO proxyInfo = (INTERNET_PROXY_INFO)Marshal.PtrToStructure(buffer, typeof(INTERNET_PROXY_INFO));
+                    if (proxyInfo.proxy != IntPtr.Zero)
                     {
-                        string text = Marshal.PtrToStringAnsi(internet_PROXY_INFO.proxy);
-                        if (string.IsNullOrEmpty(text))
+                        string proxy = Marshal.PtrToStringAnsi(proxyInfo.proxy);
+                        if (string.IsNullOrEmpty(proxy))
                         {
                             return new IeProxyHost();
                         }
-                        int num = text.IndexOf(':');
+                        int colon = proxy.IndexOf(':');
                         // "proxy:3128" gives host "proxy" and port 3128. A leading colon is
                         // skipped, since the host would be empty.
-                        if (num > 0)
+                        if (colon > 0)
                         {
-                            result = new IeProxyHost(text.Substring(0, num), Convert.ToInt32(text.Substring(num + 1, text.Length - (num + 1))));
+                            result = new IeProxyHost(proxy.Substring(0, colon), Convert.ToInt32(proxy.Substring(colon + 1, proxy.Length - (colon + 1))));
                         }
                     }
                 }
@@ -55,9 +55,9 @@ namespace ValraVel.Services
             finally
             {
                 // This runs on the early returns too, so the buffer is always freed.
-                if (intPtr != IntPtr.Zero)
+                if (buffer != IntPtr.Zero)
                 {
-                    Marshal.FreeCoTaskMem(intPtr);
+                    Marshal.FreeCoTaskMem(buffer);
                 }
             }
             return result;
