@@ -40,14 +40,14 @@ namespace ItpApiPlatformWindows
                 }
 
                 // The zone mark is held in the file's alternate data stream of this name.
-                string filePathName = filePath + ":Zone.Identifier";
+                string zoneIdentifierPath = filePath + ":Zone.Identifier";
                 // Files already in the MyComputer zone have no mark worth deleting.
                 if (System.Security.Policy.Zone.CreateFromUrl(filePath).SecurityZone == System.Security.SecurityZone.MyComputer)
                 {
                     continue;
                 }
 
-                DllImport.Kernel32.DeleteFile(filePathName);
+                DllImport.Kernel32.DeleteFile(zoneIdentifierPath);
             }
         }
     }

@@ -9,7 +9,7 @@ namespace ItpWindows.Forms
     public class FormProxySettings : Form
     {
         private ProxySettings m_Proxy;
-        private System.ComponentModel.IContainer components = (System.ComponentModel.IContainer) null;
+        private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.RadioButton rbProxyHttps;
         private System.Windows.Forms.RadioButton rbProxyHttp;
         private System.Windows.Forms.Label labelProxyType;
@@ -84,14 +84,14 @@ namespace ItpWindows.Forms
                     break;
                 case ProxyType.HttpProxy:
                     this.tbProxyAddress.Text = string.Empty;
-                    this.nudProxyPort.Value = (Decimal)8080;
+                    this.nudProxyPort.Value = 8080;
                     this.tbUsername.Text = string.Empty;
                     this.tbPassword.Text = string.Empty;
                     this.cbUseAuthentication.Checked = false;
                     break;
                 case ProxyType.HttpsProxy:
                     this.tbProxyAddress.Text = this.Proxy.Host.Address;
-                    this.nudProxyPort.Value = (Decimal)this.Proxy.Host.Port;
+                    this.nudProxyPort.Value = this.Proxy.Host.Port;
                     this.tbUsername.Text = this.Proxy.Username;
                     this.tbPassword.Text = this.Proxy.Password;
                     this.cbUseAuthentication.Checked = this.Proxy.UseAuthentication;
@@ -137,10 +137,9 @@ namespace ItpWindows.Forms
             this.DialogResult = DialogResult.Cancel;
         }
 
-        private void OnCheckedChangedUseAuthenication(object sender, EventArgs e)
+        private void OnCheckedChangedUseAuthentication(object sender, EventArgs e)
         {
-            bool flag = this.cbUseAuthentication.Checked && this.rbProxyHttps.Checked;
-            this.SetAuthenticationControlsState(flag);
+            this.SetAuthenticationControlsState(this.cbUseAuthentication.Checked && this.rbProxyHttps.Checked);
         }
 
         private void OnHttpsProxyClick(object sender, EventArgs e)
@@ -292,7 +291,7 @@ namespace ItpWindows.Forms
             resources.ApplyResources(this.cbUseAuthentication, "cbUseAuthentication");
             this.cbUseAuthentication.Name = "cbUseAuthentication";
             this.cbUseAuthentication.UseVisualStyleBackColor = true;
-            this.cbUseAuthentication.CheckedChanged += new System.EventHandler(this.OnCheckedChangedUseAuthenication);
+            this.cbUseAuthentication.CheckedChanged += new System.EventHandler(this.OnCheckedChangedUseAuthentication);
             // 
             // tbUsername
             // 
