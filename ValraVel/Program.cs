@@ -59,15 +59,15 @@ namespace ValraVel
                 Console.WriteLine("Synchronization completed");
                 synced.Set();
             });
-            account.AddProjectsAdded(p => Array.ForEach(p, x => Console.WriteLine("No longer listed by the service: " + x.GetName())));
-            account.AddProjectsUpdated(p => Array.ForEach(p, x => Console.WriteLine("New project: " + x.GetName())));
+            account.AddProjectsMissing(p => Array.ForEach(p, x => Console.WriteLine("No longer listed by the service: " + x.GetName())));
+            account.AddProjectsTransferred(p => Array.ForEach(p, x => Console.WriteLine("New project: " + x.GetName())));
 
             account.StartSubscriptionCheck(settings);
             signedIn.WaitOne();
             if (success && account.TryUpdate(settings))
                 synced.WaitOne();
 
-            var project = account.GetProjectManager().GetProjListAsync().FirstOrDefault();
+            var project = account.GetProjectManager().GetProjList().FirstOrDefault();
             if (project == null)
                 Console.WriteLine("The account has no project.");
             else

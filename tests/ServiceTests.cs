@@ -69,14 +69,14 @@ public class ServiceTests : IDisposable
         ItProject[] gone = null;
         AccountsManager.AccountItem.ProjectsHandler onMissing = x => gone = x;
         AccountsManager.AccountItem.CompletedHandler onDone = (x, y) => done.Set();
-        account.AddProjectsAdded(onMissing);
+        account.AddProjectsMissing(onMissing);
         account.AddCompleted(onDone);
         Assert.True(account.ForceUpdate(p));
         Assert.True(done.WaitOne(30000));
-        account.RemoveProjectsAdded(onMissing);
+        account.RemoveProjectsMissing(onMissing);
         account.RemoveCompleted(onDone);
         missing = gone;
-        return account.GetProjectManager().GetProjListAsync().ToArray();
+        return account.GetProjectManager().GetProjList().ToArray();
     }
 
     [Fact]
@@ -127,7 +127,7 @@ public class ServiceTests : IDisposable
 
         ProjectManager kept;
         Assert.True(ProjectManager.GetProject(account, out kept));
-        Assert.Equal("Alpha 2", kept.GetProjListAsync().First().GetName());
+        Assert.Equal("Alpha 2", kept.GetProjList().First().GetName());
         Assert.Same(account, kept.GetOwner());
     }
 }

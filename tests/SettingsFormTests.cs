@@ -14,7 +14,7 @@ public class SettingsFormTests
     {
         account = new AccountsManager.AccountItem("formtester" + Guid.NewGuid().ToString("N"), "pw");
         var manager = new ProjectManager();
-        manager.USetAccAndFolder(account);
+        manager.SetOwner(account);
         ItProject project;
         manager.GetPossibleProject("Editor", "Editor Pro", Guid.NewGuid(), out project);
         project.SetDetails(new ProjectShortDetails
@@ -65,7 +65,7 @@ public class SettingsFormTests
 
         ProjectManager saved;
         Assert.True(ProjectManager.GetProject(account, out saved));
-        project = saved.GetProjListAsync().Single();
+        project = saved.GetProjList().Single();
         var settings = project.GetSettings();
         Assert.True(settings.UseTopMostFlag.Value);
         Assert.Equal(10, settings.AutoCloseMins);

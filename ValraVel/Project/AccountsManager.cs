@@ -29,7 +29,7 @@ namespace ValraVel.Project
         private WorkingThread            _updatingThread = null;
 
         [NonSerialized]
-        private JustThread _unitOfLogonWork = null;
+        private PendingWorkFlag _pendingSave = null;
 
         private readonly List<AccountItem> _listAccounts = new List<AccountItem>();
 
@@ -41,7 +41,7 @@ namespace ValraVel.Project
 
         public void SaveChanges()
         {
-            _unitOfLogonWork.Release();
+            _pendingSave.Release();
         }
 
         public int GetDefaultLogin()
@@ -184,24 +184,24 @@ namespace ValraVel.Project
                 p._iDefaultLogin = p._listAccounts.IndexOf(defaultItem);
 
             // start working thread
-            p.StartBackgroundSync();
+            p.StartBackgroundSave();
 
             return true;
         }
 
-        public void StartBackgroundSync()
+        public void StartBackgroundSave()
         {
-            if (_unitOfLogonWork == null)
-                _unitOfLogonWork = new JustThread();
+            if (_pendingSave == null)
+                _pendingSave = new PendingWorkFlag();
             if(_updatingThread==null)
                 _updatingThread = new WorkingThread();
 
-            _updatingThread.StartWorking(LongThreadLoop);
+            _updatingThread.StartWorking(SaveLoop);
         }
 
-        private bool IsUpdateStarted()
+        private bool IsSaveRequested()
         {
-            if (!_unitOfLogonWork.IsReady())
+            if (!_pendingSave.IsReady())
                 return true;
 
             lock (_listAccounts)
@@ -213,12 +213,12 @@ namespace ValraVel.Project
             return false;
         }
 
-        private void LongThreadLoop()
+        private void SaveLoop()
         {
             while (WorkingThread.IsActive(_updatingThread, 3000, 1000))
             {
                 // wait and listen to a command
-                if (!IsUpdateStarted())
+                if (!IsSaveRequested())
                     continue;
                 lock (_listAccounts)
                 {
@@ -229,7 +229,7 @@ namespace ValraVel.Project
                     }
                 }
 
-                _unitOfLogonWork.Stop();
+                _pendingSave.Stop();
             }
         }
 
@@ -257,39 +257,39 @@ namespace ValraVel.Project
             #region Fields
 
             [NonSerialized]
-            private readonly String _sUniqueIdentifier = BuildEncryptionKey();
+            private readonly String _sEncryptionKey = BuildEncryptionKey();
 
             [NonSerialized]
-            private readonly JustThread _informer = new JustThread();
+            private readonly PendingWorkFlag _pendingSave = new PendingWorkFlag();
             [NonSerialized]
-            private ProjectManager _thisAccProjMngr;
+            private ProjectManager _projectManager;
 
             [NonSerialized]
-            private SyncProgressHandler _statusChanged;
+            private SyncProgressHandler _syncProgress;
 
             [NonSerialized]
-            private SubscriptionResultHandler _remoteProfileIsRegisteredTheProgresses;
+            private SubscriptionResultHandler _subscriptionResult;
 
             [NonSerialized]
-            private StatusHandler _synchronizedTheProgresses;
+            private StatusHandler _status;
 
             [NonSerialized]
-            private CompletedHandler _editedTheProgresses;
+            private CompletedHandler _completed;
 
             [NonSerialized]
-            private ProjectsHandler _updatedAllProjInfosChanged;
+            private ProjectsHandler _projectsMissing;
 
             [NonSerialized]
-            private ProjectChangedHandler _updatedCurrentProjInfo;
+            private ProjectChangedHandler _projectChanged;
 
             [NonSerialized]
-            private ProjectsHandler _transfered;
+            private ProjectsHandler _projectsTransferred;
 
             [NonSerialized]
-            private StartedHandler _loggedIn;
+            private StartedHandler _started;
 
             [NonSerialized]
-            private WorkingThread _updatingSSTimeThread;
+            private WorkingThread _subscriptionThread;
 
             [NonSerialized]
             private WorkingThread _updatingAllProjInfoThread;
@@ -313,192 +313,192 @@ namespace ValraVel.Project
 
             public void AddSyncProgress(SyncProgressHandler p)
             {
-                SyncProgressHandler prev = _statusChanged;
+                SyncProgressHandler prev = _syncProgress;
                 SyncProgressHandler now;
                 do
                 {
                     now = prev;
                     SyncProgressHandler current = (SyncProgressHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _statusChanged, current, now);
+                    prev = Interlocked.CompareExchange(ref _syncProgress, current, now);
                 } while (prev != now);
             }
 
             public void RemoveSyncProgress(SyncProgressHandler p)
             {
-                SyncProgressHandler prev = _statusChanged;
+                SyncProgressHandler prev = _syncProgress;
                 SyncProgressHandler now;
                 do
                 {
                     now = prev;
                     SyncProgressHandler current = (SyncProgressHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _statusChanged, current, now);
+                    prev = Interlocked.CompareExchange(ref _syncProgress, current, now);
                 } while (prev != now);
             }
 
             public void AddSubscriptionResult(SubscriptionResultHandler p)
             {
-                SubscriptionResultHandler prev = _remoteProfileIsRegisteredTheProgresses;
+                SubscriptionResultHandler prev = _subscriptionResult;
                 SubscriptionResultHandler now;
                 do
                 {
                     now = prev;
                     SubscriptionResultHandler current = (SubscriptionResultHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _remoteProfileIsRegisteredTheProgresses, current, now);
+                    prev = Interlocked.CompareExchange(ref _subscriptionResult, current, now);
                 } while (prev != now);
             }
 
             public void RemoveSubscriptionResult(SubscriptionResultHandler p)
             {
-                SubscriptionResultHandler prev = _remoteProfileIsRegisteredTheProgresses;
+                SubscriptionResultHandler prev = _subscriptionResult;
                 SubscriptionResultHandler now;
                 do
                 {
                     now = prev;
                     SubscriptionResultHandler current = (SubscriptionResultHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _remoteProfileIsRegisteredTheProgresses, current, now);
+                    prev = Interlocked.CompareExchange(ref _subscriptionResult, current, now);
                 } while (prev != now);
             }
 
             public void AddStatus(StatusHandler p)
             {
-                StatusHandler prev = _synchronizedTheProgresses;
+                StatusHandler prev = _status;
                 StatusHandler now;
                 do
                 {
                     now = prev;
                     StatusHandler current = (StatusHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _synchronizedTheProgresses, current, now);
+                    prev = Interlocked.CompareExchange(ref _status, current, now);
                 } while (prev != now);
             }
 
             public void RemoveStatus(StatusHandler p)
             {
-                StatusHandler prev = _synchronizedTheProgresses;
+                StatusHandler prev = _status;
                 StatusHandler now;
                 do
                 {
                     now = prev;
                     StatusHandler current = (StatusHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _synchronizedTheProgresses, current, now);
+                    prev = Interlocked.CompareExchange(ref _status, current, now);
                 } while (prev != now);
             }
 
             public void AddCompleted(CompletedHandler p)
             {
-                CompletedHandler prev = _editedTheProgresses;
+                CompletedHandler prev = _completed;
                 CompletedHandler now;
                 do
                 {
                     now = prev;
                     CompletedHandler current = (CompletedHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _editedTheProgresses, current, now);
+                    prev = Interlocked.CompareExchange(ref _completed, current, now);
                 } while (prev != now);
             }
             public void RemoveCompleted(CompletedHandler p)
             {
-                CompletedHandler prev = _editedTheProgresses;
+                CompletedHandler prev = _completed;
                 CompletedHandler now;
                 do
                 {
                     now = prev;
                     CompletedHandler current = (CompletedHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _editedTheProgresses, current, now);
+                    prev = Interlocked.CompareExchange(ref _completed, current, now);
                 } while (prev != now);
             }
 
-            public void AddProjectsAdded(ProjectsHandler p)
+            public void AddProjectsMissing(ProjectsHandler p)
             {
-                ProjectsHandler prev = _updatedAllProjInfosChanged;
+                ProjectsHandler prev = _projectsMissing;
                 ProjectsHandler now;
                 do
                 {
                     now = prev;
                     ProjectsHandler current = (ProjectsHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _updatedAllProjInfosChanged, current, now);
+                    prev = Interlocked.CompareExchange(ref _projectsMissing, current, now);
                 } while (prev != now);
             }
 
-            public void RemoveProjectsAdded(ProjectsHandler p)
+            public void RemoveProjectsMissing(ProjectsHandler p)
             {
-                ProjectsHandler prev = _updatedAllProjInfosChanged;
+                ProjectsHandler prev = _projectsMissing;
                 ProjectsHandler now;
                 do
                 {
                     now = prev;
                     ProjectsHandler current = (ProjectsHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _updatedAllProjInfosChanged, current, now);
+                    prev = Interlocked.CompareExchange(ref _projectsMissing, current, now);
                 } while (prev != now);
             }
 
             public void AddProjectChanged(ProjectChangedHandler p)
             {
-                ProjectChangedHandler prev = _updatedCurrentProjInfo;
+                ProjectChangedHandler prev = _projectChanged;
                 ProjectChangedHandler now;
                 do
                 {
                     now = prev;
                     ProjectChangedHandler current = (ProjectChangedHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _updatedCurrentProjInfo, current, now);
+                    prev = Interlocked.CompareExchange(ref _projectChanged, current, now);
                 } while (prev != now);
             }
 
             public void RemoveProjectChanged(ProjectChangedHandler p)
             {
-                ProjectChangedHandler prev = _updatedCurrentProjInfo;
+                ProjectChangedHandler prev = _projectChanged;
                 ProjectChangedHandler now;
                 do
                 {
                     now = prev;
                     ProjectChangedHandler current = (ProjectChangedHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _updatedCurrentProjInfo, current, now);
+                    prev = Interlocked.CompareExchange(ref _projectChanged, current, now);
                 } while (prev != now);
             }
 
-            public void AddProjectsUpdated(ProjectsHandler p)
+            public void AddProjectsTransferred(ProjectsHandler p)
             {
-                ProjectsHandler prev = _transfered;
+                ProjectsHandler prev = _projectsTransferred;
                 ProjectsHandler now;
                 do
                 {
                     now = prev;
                     ProjectsHandler current = (ProjectsHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _transfered, current, now);
+                    prev = Interlocked.CompareExchange(ref _projectsTransferred, current, now);
                 } while (prev != now);
             }
 
-            public void RemoveProjectsUpdated(ProjectsHandler p)
+            public void RemoveProjectsTransferred(ProjectsHandler p)
             {
-                ProjectsHandler prev = _transfered;
+                ProjectsHandler prev = _projectsTransferred;
                 ProjectsHandler now;
                 do
                 {
                     now = prev;
                     ProjectsHandler current = (ProjectsHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _transfered, current, now);
+                    prev = Interlocked.CompareExchange(ref _projectsTransferred, current, now);
                 } while (prev != now);
             }
 
             public void AddStarted(StartedHandler p)
             {
-                StartedHandler prev = _loggedIn;
+                StartedHandler prev = _started;
                 StartedHandler now;
                 do
                 {
                     now = prev;
                     StartedHandler current = (StartedHandler)System.Delegate.Combine(now, p);
-                    prev = Interlocked.CompareExchange(ref _loggedIn, current, now);
+                    prev = Interlocked.CompareExchange(ref _started, current, now);
                 } while (prev != now);
             }
 
             public void RemoveStarted(StartedHandler p)
             {
-                StartedHandler prev = _loggedIn;
+                StartedHandler prev = _started;
                 StartedHandler now;
                 do
                 {
                     now = prev;
                     StartedHandler current = (StartedHandler)System.Delegate.Remove(now, p);
-                    prev = Interlocked.CompareExchange(ref _loggedIn, current, now);
+                    prev = Interlocked.CompareExchange(ref _started, current, now);
                 } while (prev != now);
             }
 
@@ -560,7 +560,7 @@ namespace ValraVel.Project
             /// <returns>проект для этого аккаунта</returns>
             public ProjectManager GetProjectManager()
             {
-                return _thisAccProjMngr;
+                return _projectManager;
             }
 
             /// <returns>настройки программы</returns>
@@ -583,7 +583,7 @@ namespace ValraVel.Project
 
             public bool IsDirty()
             {
-                return !_informer.IsReady();
+                return !_pendingSave.IsReady();
             }
 
 #endregion
@@ -602,7 +602,7 @@ namespace ValraVel.Project
             {
                 _accountLogin = new LoginInfo(p, x);
                 _dtCreationTime = DateTime.Now;
-                _sAccountName = GetStandarName();
+                _sAccountName = GetFolderName();
 
                 CheckExistence();
             }
@@ -612,7 +612,7 @@ namespace ValraVel.Project
             /// </summary>
             public AccountItem(SerializationInfo p, StreamingContext x)
             {
-                RijndaelStringService cs = new RijndaelStringService(RijndaelStringService.KeySize._192, _sUniqueIdentifier);
+                RijndaelStringService cs = new RijndaelStringService(RijndaelStringService.KeySize._192, _sEncryptionKey);
                 int i = 0;
                 _sAccountName = cs.Decrypt(p.GetString((++i).ToString()));
                 _accountLogin =
@@ -631,7 +631,7 @@ namespace ValraVel.Project
 
             public void GetObjectData(SerializationInfo p, StreamingContext x)
             {
-                RijndaelStringService cs = new RijndaelStringService(RijndaelStringService.KeySize._192, _sUniqueIdentifier);
+                RijndaelStringService cs = new RijndaelStringService(RijndaelStringService.KeySize._192, _sEncryptionKey);
                 int i = 0;
                 p.AddValue((++i).ToString(), cs.Encrypt(_sAccountName));
                 p.AddValue((++i).ToString(), cs.Encrypt(_accountLogin.Login));
@@ -644,7 +644,7 @@ namespace ValraVel.Project
 #region Misc.
 
             /// <returns> Имя папки профиля</returns>
-            private string GetStandarName()
+            private string GetFolderName()
             {
                 return string.Format("{0}ФайлыАккаунта", _accountLogin.Login);
             }
@@ -681,17 +681,17 @@ namespace ValraVel.Project
             {
                 _settings = p;
 
-                _serviceLogic = new ServiceClientWrapper(p.GetIp(), p.GetRetryCount());
+                _serviceLogic = new ServiceClientWrapper(p.GetServiceAddress(), p.GetRetryCount());
 
                 CheckExistence();
 
-                if (ProjectManager.GetProject(this, out _thisAccProjMngr))
+                if (ProjectManager.GetProject(this, out _projectManager))
                 {
                     return false;
                 }
                 
-                _thisAccProjMngr = new ProjectManager();
-                _thisAccProjMngr.USetAccAndFolder(this);
+                _projectManager = new ProjectManager();
+                _projectManager.SetOwner(this);
                 return true;
             }
 
@@ -720,15 +720,15 @@ namespace ValraVel.Project
 
             public void MarkDirty()
             {
-                _informer.Release();
+                _pendingSave.Release();
             }
 
 
             public void SaveIfDirty()
             {
-                if (_informer.IsReady())
+                if (_pendingSave.IsReady())
                     return;
-                _informer.Stop();
+                _pendingSave.Stop();
             }
 
 #endregion
@@ -738,13 +738,13 @@ namespace ValraVel.Project
             public void StartSubscriptionCheck(GlobalSettings p)
             {
                 _settings = p;
-                _serviceLogic = new ServiceClientWrapper(p.GetIp(), p.GetRetryCount());
+                _serviceLogic = new ServiceClientWrapper(p.GetServiceAddress(), p.GetRetryCount());
 
-                if (_updatingSSTimeThread == null)
-                    _updatingSSTimeThread = new WorkingThread();
-                if(_updatingSSTimeThread.IsActive())
+                if (_subscriptionThread == null)
+                    _subscriptionThread = new WorkingThread();
+                if(_subscriptionThread.IsActive())
                     return;
-                _updatingSSTimeThread.StartWorking(SsTimeUpdate);
+                _subscriptionThread.StartWorking(CheckSubscription);
             }
 
             public bool TryUpdate(GlobalSettings p)
@@ -752,7 +752,7 @@ namespace ValraVel.Project
                 // проверка по расписанию
                 if (!IsUpdateDue())
                     return false;
-                return HaveAConversationWithService(p);
+                return StartSync(p);
             }
 
             public bool ForceUpdate(GlobalSettings p)
@@ -760,58 +760,58 @@ namespace ValraVel.Project
                 // не проверяем по расписанию
                 _timeLastFullInfoUpdate = new DateTime(2000, 1, 1);
 
-                return HaveAConversationWithService(p);
+                return StartSync(p);
             }
 
-            private bool HaveAConversationWithService(GlobalSettings p)
+            private bool StartSync(GlobalSettings p)
             {
                 _settings = p;
-                _serviceLogic = new ServiceClientWrapper(p.GetIp(), p.GetRetryCount());
+                _serviceLogic = new ServiceClientWrapper(p.GetServiceAddress(), p.GetRetryCount());
 
 
                 if (_updatingAllProjInfoThread == null)
                     _updatingAllProjInfoThread = new WorkingThread();
                 if(_updatingAllProjInfoThread.IsActive())
                     return false;
-                _updatingAllProjInfoThread.StartWorking(TimerThreadLoop);
+                _updatingAllProjInfoThread.StartWorking(SyncProjects);
                 return true;
             }
 
             public bool StopSubscriptionCheck()
             {
-                if (_updatingSSTimeThread == null)
+                if (_subscriptionThread == null)
                     return false;
-                if (!_updatingSSTimeThread.IsActive())
+                if (!_subscriptionThread.IsActive())
                     return false;
 
-                _updatingSSTimeThread.Stop();
+                _subscriptionThread.Stop();
                 return true;
             }
 
-            private void SsTimeUpdate()
+            private void CheckSubscription()
             {
-                if(_loggedIn!=null)
-                    _loggedIn();
+                if(_started!=null)
+                    _started();
 
-                bool fSuccessfullyReg = false;
+                bool fSignedIn = false;
                 string strEx = String.Empty;
                 try
                 {
-                    var l = _serviceLogic.SignTheUserIn(GetLoginInfo());
-                    if (l != null)
+                    var subscription = _serviceLogic.SignIn(GetLoginInfo());
+                    if (subscription != null)
                     {
-                        fSuccessfullyReg = true;
-                        _subscription = l;
+                        fSignedIn = true;
+                        _subscription = subscription;
                     }
                 }
                 catch (Exception ex)
                 {
                     strEx = ex.Message;
-                    fSuccessfullyReg = false;
+                    fSignedIn = false;
                 }
 
-                if (_remoteProfileIsRegisteredTheProgresses != null)
-                    _remoteProfileIsRegisteredTheProgresses(fSuccessfullyReg, strEx);
+                if (_subscriptionResult != null)
+                    _subscriptionResult(fSignedIn, strEx);
             }
 
             public void StopSync()
@@ -821,26 +821,26 @@ namespace ValraVel.Project
                 if(!_updatingAllProjInfoThread.IsActive())
                     return;
 
-                if (_editedTheProgresses != null)
-                    _editedTheProgresses(_updatingAllProjInfoThread.GetName(), null);
+                if (_completed != null)
+                    _completed(_updatingAllProjInfoThread.GetName(), null);
 
                 _updatingAllProjInfoThread.Stop();
 
             }
 
-            private void TimerThreadLoop()
+            private void SyncProjects()
             {
                 while (_settings.NowConnectingToService())
                 {
                     Thread.Sleep(2000);
                 }
-                if (_statusChanged!=null) 
-                    _statusChanged(_updatingAllProjInfoThread.GetName(), AppAssets.GetConnToServStr(), 2);
+                if (_syncProgress!=null) 
+                    _syncProgress(_updatingAllProjInfoThread.GetName(), AppAssets.GetConnToServStr(), 2);
 
                 bool fUpdated = UpdateAllProjectInfos(0);
 
-                if (_editedTheProgresses != null) 
-                    _editedTheProgresses(_updatingAllProjInfoThread.GetName(), null);
+                if (_completed != null) 
+                    _completed(_updatingAllProjInfoThread.GetName(), null);
 
                 if (fUpdated)
                     SetTimeLastInfoUpdate(DateTime.Now);
@@ -849,11 +849,11 @@ namespace ValraVel.Project
             private bool UpdateAllProjectInfos(int iterator)
             {
                 ProjectShortDetails[] serverDetSet;
-                bool fIsNewAdded;
-                Guid[] ProjIDsArray;
-                Guid[] projIdsArrayServ;
+                bool fChanged;
+                Guid[] localProjIds;
+                Guid[] serverProjIds;
                 Guid[] missingProjectIds;
-                ItProject[] notYetPresentIds;
+                ItProject[] missingProjects;
 
 
                 try
@@ -865,61 +865,61 @@ namespace ValraVel.Project
                 }
                 catch (Exception ex)
                 {
-                    if (!_updatingAllProjInfoThread.CheckIfSomeoneRequestSuspension())
+                    if (!_updatingAllProjInfoThread.IsStopRequested())
                         MessageBox.Show(ex.Message, AppAssets.GetInconsistentWorkWithServ());
                     return false;
                 }
 
                 // готовим почву для синхронизации
-                if (_synchronizedTheProgresses != null) 
-                    _synchronizedTheProgresses(AppAssets.GetSynchronizingStr(), ++iterator);
-                ProjIDsArray = _thisAccProjMngr.GetProjListAsync().Select(item => item.PublicId).ToArray();
-                projIdsArrayServ = serverDetSet.Select(item => item.PublicId).ToArray();
+                if (_status != null) 
+                    _status(AppAssets.GetSynchronizingStr(), ++iterator);
+                localProjIds = _projectManager.GetProjList().Select(item => item.PublicId).ToArray();
+                serverProjIds = serverDetSet.Select(item => item.PublicId).ToArray();
 
-                missingProjectIds = ProjIDsArray.Except(projIdsArrayServ).ToArray();
-                notYetPresentIds = _thisAccProjMngr.GetProjListAsync()
+                missingProjectIds = localProjIds.Except(serverProjIds).ToArray();
+                missingProjects = _projectManager.GetProjList()
                     .Where(item => missingProjectIds.Contains(item.PublicId)).ToArray();
 
                 // Сообщаем о проектах, которых нет на сервере
-                if(_updatedAllProjInfosChanged!=null)
-                    _updatedAllProjInfosChanged(notYetPresentIds);
+                if(_projectsMissing!=null)
+                    _projectsMissing(missingProjects);
 
 
-                fIsNewAdded = false;
+                fChanged = false;
 
                 foreach (var item in serverDetSet)
                 {
                     if (UpdateOneProject(item))
-                        fIsNewAdded = true;
+                        fChanged = true;
                 }
 
 
-                if (!fIsNewAdded)
+                if (!fChanged)
                 {
-                    if (_synchronizedTheProgresses != null) 
-                        _synchronizedTheProgresses(AppAssets.EverythingIsUpToDate(), ++iterator);
+                    if (_status != null) 
+                        _status(AppAssets.EverythingIsUpToDate(), ++iterator);
                     Thread.Sleep(2000);
                 }
 
                 return true;
             }
 
-            private bool UpdateOneProject(ProjectShortDetails localMachProjIdsArray)
+            private bool UpdateOneProject(ProjectShortDetails details)
             {
-                if (_synchronizedTheProgresses != null) 
-                    _synchronizedTheProgresses(String.Format(AppAssets.GetSynchroProcStr(), localMachProjIdsArray.ProjectName), 2);
+                if (_status != null) 
+                    _status(String.Format(AppAssets.GetSynchroProcStr(), details.ProjectName), 2);
 
                 ItProject p;
                 bool fChanges = false;
 
-                if (GetProjectManager().GetOwner().TryGetProject(localMachProjIdsArray.PublicId, out p))
+                if (GetProjectManager().GetOwner().TryGetProject(details.PublicId, out p))
                 // Обновляем информацию по проекту
                 {
                     fChanges =
-                        String.CompareOrdinal(p.GetName(), localMachProjIdsArray.ProjectName) !=0 ||
-                        p.GetStatus() != localMachProjIdsArray.Status;
+                        String.CompareOrdinal(p.GetName(), details.ProjectName) !=0 ||
+                        p.GetStatus() != details.Status;
 
-                    p.SetDetails(localMachProjIdsArray);
+                    p.SetDetails(details);
                     
 
                     p.TimeLoggedUpdate();
@@ -928,33 +928,32 @@ namespace ValraVel.Project
                         p.GetProjManager().NotifyThatProjectDetailsChanged(p);
 
                     // уведомляем, если это текущий проект
-                    if (GetProjectManager().GetProjectDetails() == p)
+                    if (GetProjectManager().GetCurrentProject() == p)
                     {
-                        if (_updatedCurrentProjInfo!=null) _updatedCurrentProjInfo();
+                        if (_projectChanged!=null) _projectChanged();
 
                     }
                 }
                 else
                 {// Перекидываем проект из пуля возможностей 
-                    ItProject gotit;
+                    ItProject newProject;
                     if (GetProjectManager().GetPossibleProject(
-                        localMachProjIdsArray.ProjectName,
-                        localMachProjIdsArray.ProductName,
-                        localMachProjIdsArray.PublicId, out gotit))
+                        details.ProjectName,
+                        details.ProductName,
+                        details.PublicId, out newProject))
                     {// если нашли в проектах в пуле возможностей
                         fChanges = true;
 
-                        gotit.SetStatus(localMachProjIdsArray.Status);
-                        gotit.SetDetails(localMachProjIdsArray);
+                        newProject.SetStatus(details.Status);
+                        newProject.SetDetails(details);
 
-                        gotit.GetAccountManageDb().Update(localMachProjIdsArray);
-                        gotit.TimeLoggedUpdate();
+                        newProject.GetPurchaseLinks().Update(details);
+                        newProject.TimeLoggedUpdate();
 
                         // теперь, когда он стал нормальным проектом, его нужно добавить
-                        if(_transfered!=null)
+                        if(_projectsTransferred!=null)
                         {
-                            ItProject[] casting = {gotit};
-                            _transfered(casting);
+                            _projectsTransferred(new[] {newProject});
                         }
                     }
                 }
@@ -965,7 +964,7 @@ namespace ValraVel.Project
 
             public bool TryGetProject(Guid p, out ItProject x)
             {
-                x = _thisAccProjMngr.GetProjListAsync().SingleOrDefault(item => item.PublicId == p);
+                x = _projectManager.GetProjList().SingleOrDefault(item => item.PublicId == p);
                 return x != null;
             }
 #endregion

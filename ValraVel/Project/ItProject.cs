@@ -80,7 +80,7 @@ namespace ValraVel.Project
             _manager = p;
         }
 
-        public PurchaseLinks GetAccountManageDb()
+        public PurchaseLinks GetPurchaseLinks()
         {
             return _settings.Purchases;
         }

@@ -28,14 +28,14 @@ namespace ValraVel.Project
             if (!BinarySerializer.LoadFromFile(Path.Combine(p.GetAccountFolder(), ProjectsFileName), out loaded))
                 return false;
             x = (ProjectManager)loaded;
-            x.USetAccAndFolder(p);
+            x.SetOwner(p);
             return true;
         }
 
-        public void USetAccAndFolder(AccountsManager.AccountItem p)
+        public void SetOwner(AccountsManager.AccountItem p)
         {
             _owner = p;
-            foreach (var project in GetProjListAsync())
+            foreach (var project in GetProjList())
                 project.SetProjManager(this);
         }
 
@@ -47,7 +47,7 @@ namespace ValraVel.Project
         /// <summary>
         /// A snapshot of the projects, safe to walk while the sync changes them.
         /// </summary>
-        public IEnumerable<ItProject> GetProjListAsync()
+        public IEnumerable<ItProject> GetProjList()
         {
             lock (_projects)
                 return _projects.ToArray();
@@ -56,9 +56,9 @@ namespace ValraVel.Project
         /// <summary>
         /// The project the program shows: the first one.
         /// </summary>
-        public ItProject GetProjectDetails()
+        public ItProject GetCurrentProject()
         {
-            return GetProjListAsync().FirstOrDefault();
+            return GetProjList().FirstOrDefault();
         }
 
         /// <summary>

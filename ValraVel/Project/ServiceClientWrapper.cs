@@ -22,7 +22,7 @@ namespace ValraVel.Project
             _retryCount = retryCount;
         }
 
-        public string GetIp()
+        public string GetServiceAddress()
         {
             return _serviceAddress;
         }
@@ -59,7 +59,7 @@ namespace ValraVel.Project
             return Volatile.Read(ref _signInsUnderWay) > 0;
         }
 
-        public Subscription SignTheUserIn(LoginInfo p)
+        public Subscription SignIn(LoginInfo p)
         {
             Interlocked.Increment(ref _signInsUnderWay);
             try

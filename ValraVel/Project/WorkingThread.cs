@@ -48,7 +48,7 @@ namespace ValraVel.Project
             return _name;
         }
 
-        public bool CheckIfSomeoneRequestSuspension()
+        public bool IsStopRequested()
         {
             return _stopRequested;
         }
@@ -57,7 +57,7 @@ namespace ValraVel.Project
     /// <summary>
     /// A flag of pending work: Release marks work pending, Stop marks it done.
     /// </summary>
-    public class JustThread
+    public class PendingWorkFlag
     {
         private readonly ManualResetEvent _ready = new ManualResetEvent(true);
 
