@@ -14,9 +14,9 @@ namespace ValraVel.FileSystem
         /// must run before FullPath is used.
         /// </summary>
         [NonSerialized]
-        private SysFolderItem defaultDir;
+        private SysFolderItem parentFolder;
         [NonSerialized]
-        private string defaultDirName = null;
+        private string fullPath = null;
         /// <summary>
         /// Holds the whole file content. It stays null until Load succeeds, and Save writes nothing
         /// while it is null.
@@ -29,7 +29,7 @@ namespace ValraVel.FileSystem
 
         public SysFileItem(SysFolderItem parentDir, string inPath)
         {
-            defaultDir = parentDir;
+            parentFolder = parentDir;
             m_stFilename = Path.GetFileName(inPath);
         }
 
@@ -38,20 +38,20 @@ namespace ValraVel.FileSystem
         /// </summary>
         public void SetParent(SysFolderItem parent)
         {
-            defaultDir = parent;
-            defaultDirName = null;
+            parentFolder = parent;
+            fullPath = null;
         }
 
         public string FullPath()
         {
-            if (defaultDirName == null)
+            if (fullPath == null)
             {
                 // The path is cached on first use. With parent path "C:\data\app" and file "a.txt"
                 // it becomes "C:\data\app\a.txt".
-                defaultDirName = defaultDir.GetFullPath() + "\\" + m_stFilename;
+                fullPath = parentFolder.GetFullPath() + "\\" + m_stFilename;
             }
 
-            return defaultDirName;
+            return fullPath;
         }
 
         public bool Load()

@@ -13,12 +13,12 @@ namespace ValraVel.FileSystem
     {
         /// <summary>
         /// Parent and the root directory are not serialized. A loaded tree has neither until MoveTo
-        /// sets them through SetDefaultDirName.
+        /// sets them through SetDirectoryPath.
         /// </summary>
         [NonSerialized]
         public SysFolderItem Parent;
         [NonSerialized]
-        private string defaultDirName = null;
+        private string directoryPath = null;
         private DateTime m_dtLastWrite;
         private DateTime m_dtLastAccess;
         private DateTime m_dtCreation;
@@ -40,13 +40,13 @@ namespace ValraVel.FileSystem
         /// </summary>
         public SysFolderItem(string folderFullPath)
         {
-            defaultDirName = Path.GetDirectoryName(folderFullPath);
+            directoryPath = Path.GetDirectoryName(folderFullPath);
             m_stFolderName = Path.GetFileName(folderFullPath);
         }
 
         public string GetDirectoryPath()
         {
-            return defaultDirName;
+            return directoryPath;
         }
 
         /// <summary>
@@ -89,18 +89,18 @@ namespace ValraVel.FileSystem
         /// Places the root under a new directory, then relinks every file and subfolder so their
         /// paths follow it.
         /// </summary>
-        private void SetDefaultDirName(string parentDir)
+        private void SetDirectoryPath(string parentDir)
         {
-            defaultDirName = parentDir;
+            directoryPath = parentDir;
 
-            foreach (SysFileItem m_listFile in m_listFiles)
+            foreach (SysFileItem file in m_listFiles)
             {
-                m_listFile.SetParent(this);
+                file.SetParent(this);
             }
 
             foreach (SysFolderItem folder in m_listFolders)
             {
-                folder.SetDefaultDirName(this);
+                folder.SetParent(this);
             }
         }
 
@@ -108,18 +108,18 @@ namespace ValraVel.FileSystem
         /// Sets the parent for a subfolder and relinks its own children. Cached file paths are
         /// cleared through SetParent.
         /// </summary>
-        private void SetDefaultDirName(SysFolderItem parentDir)
+        private void SetParent(SysFolderItem parentDir)
         {
             Parent = parentDir;
 
-            foreach (SysFileItem m_listFile in m_listFiles)
+            foreach (SysFileItem file in m_listFiles)
             {
-                m_listFile.SetParent(this);
+                file.SetParent(this);
             }
 
             foreach (SysFolderItem folder in m_listFolders)
             {
-                folder.SetDefaultDirName(this);
+                folder.SetParent(this);
             }
         }
 
@@ -132,9 +132,9 @@ namespace ValraVel.FileSystem
             m_dtLastAccess = Directory.GetLastAccessTime(GetFullPath());
             m_dtCreation = Directory.GetCreationTime(GetFullPath());
 
-            foreach (string m_stFile in Directory.GetFiles(GetFullPath()))
+            foreach (string filePath in Directory.GetFiles(GetFullPath()))
             {
-                SysFileItem fileItem = new SysFileItem(this, m_stFile);
+                SysFileItem fileItem = new SysFileItem(this, filePath);
 
                 if (fileItem.Load())
                 {
@@ -142,11 +142,11 @@ namespace ValraVel.FileSystem
                 }
             }
 
-            foreach (string m_stDir in Directory.GetDirectories(GetFullPath()))
+            foreach (string dirPath in Directory.GetDirectories(GetFullPath()))
             {
                 // Each subfolder is built from its full path, so it resolves paths by itself until
                 // a parent link replaces that.
-                SysFolderItem folderItem = new SysFolderItem(m_stDir);
+                SysFolderItem folderItem = new SysFolderItem(dirPath);
 
                 if (folderItem.Load())
                 {
@@ -189,13 +189,13 @@ namespace ValraVel.FileSystem
         /// </summary>
         public bool MoveTo(string savePath)
         {
-            SetDefaultDirName(savePath);
+            SetDirectoryPath(savePath);
 
             // Any existing folder at the target is deleted first, so the target holds only the
             // captured contents.
             if (Directory.Exists(GetFullPath()))
             {
-                // 1. Deleting all recuresivelly
+                // Deleting all recursively
                 FileHelper.DeleteDirectory( IntPtr.Zero, GetFullPath(), false, true );
             }
 
