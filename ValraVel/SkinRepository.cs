@@ -8,27 +8,27 @@ using ValraVel.Constants;
 using ItpCommon.Services;
 
 /// <summary>
-/// Manages popup skin folders under popupsPath and the develop folder, both below credentialsPath.
+/// Manages popup skin folders under popupsPath and the develop folder, both below rootPath.
 /// </summary>
 public sealed class SkinRepository
 {
     #region Paths
 
-    private readonly string credentialsPath;
+    private readonly string rootPath;
     private readonly string popupsPath;
     private readonly string developPath;
 
     #endregion
 
-    public SkinRepository(String pcredentialsPath, String pdevelopPath, String ppopupsPath)
+    public SkinRepository(String prootPath, String pdevelopPath, String ppopupsPath)
     {
         #region Paths
 
-        credentialsPath = pcredentialsPath;
-        // Both paths are rooted at credentialsPath; a rooted argument replaces it, as Path.Combine
+        rootPath = prootPath;
+        // Both paths are rooted at rootPath; a rooted argument replaces it, as Path.Combine
         // does.
-        developPath = Path.Combine(pcredentialsPath, pdevelopPath);
-        popupsPath = Path.Combine(pcredentialsPath, ppopupsPath);
+        developPath = Path.Combine(prootPath, pdevelopPath);
+        popupsPath = Path.Combine(prootPath, ppopupsPath);
 
         #endregion
     }
@@ -48,9 +48,9 @@ public sealed class SkinRepository
 
         List<string> result = new List<string>(); 
 
-        var cType = type.ToString();
+        var schemeName = type.ToString();
         foreach (string folder in folders)
-            if(GetPopupSkinContent(folder).ProtectionSchemes.Any(ff => ff.SchemeName == cType))
+            if(GetPopupSkinContent(folder).ProtectionSchemes.Any(scheme => scheme.SchemeName == schemeName))
                 result.Add(folder);
 
         return result.ToArray();
@@ -83,7 +83,7 @@ public sealed class SkinRepository
             content.Name = f;
             content.DateChanged = DateTime.Now;
 
-            var itemsvalues = Enum.GetValues(typeof (ProtectionScheme))
+            var schemes = Enum.GetValues(typeof (ProtectionScheme))
                 .Cast<ProtectionScheme>()
                 .Select(i => new SkinProtectionScheme()
                     {
@@ -92,7 +92,7 @@ public sealed class SkinRepository
                         IsUnique = false
                     }).ToArray();
 
-            content.ProtectionSchemes = itemsvalues;
+            content.ProtectionSchemes = schemes;
 
             serializer.Write(content);
         }
@@ -151,16 +151,15 @@ public sealed class SkinRepository
     }
 
     /// <summary>
-    /// The parameter shadows the field; the existing credentials folder is deleted before the
-    /// import is copied in.
+    /// The existing root folder is deleted before the import is copied in.
     /// </summary>
-    public bool ImportSkin(string credentialsPath)
+    public bool ImportSkin(string importPath)
     {
-        if (!Directory.Exists(credentialsPath))
+        if (!Directory.Exists(importPath))
             return false;
 
-        FileHelper.DeleteFolder(this.credentialsPath);
-        FileHelper.CopyFolder(credentialsPath, this.credentialsPath, true);
+        FileHelper.DeleteFolder(this.rootPath);
+        FileHelper.CopyFolder(importPath, this.rootPath, true);
 
         return true;
     }
@@ -169,15 +168,15 @@ public sealed class SkinRepository
     /// True when the develop files or the skin's files differ in count or write time from the given
     /// folders.
     /// </summary>
-    public bool HasChanges(string credentialsPath, string schema, string codeIndex)
+    public bool HasChanges(string cachedDevelopPath, string schema, string codeIndex)
     {
-        if(!CompareMainFilesTimestamp(credentialsPath, this.developPath))
+        if(!CompareMainFilesTimestamp(cachedDevelopPath, this.developPath))
             return true;
 
-        string catchedFolder = Path.Combine(schema, codeIndex);
+        string cachedFolder = Path.Combine(schema, codeIndex);
         string localFolder = Path.Combine(this.popupsPath, codeIndex);
 
-        if (!CompareMainFilesTimestamp(catchedFolder, localFolder))
+        if (!CompareMainFilesTimestamp(cachedFolder, localFolder))
             return true;
 
         return false;
@@ -187,9 +186,9 @@ public sealed class SkinRepository
     /// Pairs files by index, so both listings must come back in the same order; differing counts
     /// mean changed.
     /// </summary>
-    private bool CompareMainFilesTimestamp(string credentialsPath, string path)
+    private bool CompareMainFilesTimestamp(string sourcePath, string path)
     {
-        string[] localFiles = FileHelper.GetFilenamesOfSimpleFiles(credentialsPath);
+        string[] localFiles = FileHelper.GetFilenamesOfSimpleFiles(sourcePath);
         string[] oldLocalFiles = FileHelper.GetFilenamesOfSimpleFiles(path);
 
         if (localFiles.Length != oldLocalFiles.Length)
@@ -214,9 +213,9 @@ public sealed class SkinRepository
     /// Copies write times from the first folder onto the second; does nothing when the file counts
     /// differ.
     /// </summary>
-    private void SyncMainFilesTimestamp(string credentialsPath, string path)
+    private void SyncMainFilesTimestamp(string sourcePath, string path)
     {
-        string[] localFiles = FileHelper.GetFilenamesOfSimpleFiles(credentialsPath);
+        string[] localFiles = FileHelper.GetFilenamesOfSimpleFiles(sourcePath);
         string[] oldLocalFiles = FileHelper.GetFilenamesOfSimpleFiles(path);
 
         if (localFiles.Length != oldLocalFiles.Length)
@@ -235,22 +234,22 @@ public sealed class SkinRepository
         }
     }
 
-    public void SyncFileTimes(string credentialsPath, string schema, string codeIndex)
+    public void SyncFileTimes(string cachedDevelopPath, string schema, string codeIndex)
     {
-        this.SyncMainFilesTimestamp(credentialsPath, this.developPath);
+        this.SyncMainFilesTimestamp(cachedDevelopPath, this.developPath);
 
-        string catchedFolder = Path.Combine(schema, codeIndex);
+        string cachedFolder = Path.Combine(schema, codeIndex);
         string localFolder = Path.Combine(this.popupsPath, codeIndex);
 
-        this.SyncMainFilesTimestamp(catchedFolder, localFolder);
+        this.SyncMainFilesTimestamp(cachedFolder, localFolder);
     }
 
     /// <summary>
     /// Replaces the skin folder from schema\codeIndex, then replaces the develop folder from
-    /// credentialsPath. Deletion precedes each copy so stale files do not remain. Does nothing when
+    /// cachedDevelopPath. Deletion precedes each copy so stale files do not remain. Does nothing when
     /// schema\codeIndex is missing.
     /// </summary>
-    public void RestoreSkin(string credentialsPath, string schema, string codeIndex)
+    public void RestoreSkin(string cachedDevelopPath, string schema, string codeIndex)
     {
         if (!Directory.Exists(Path.Combine(schema, codeIndex)))
             return;
@@ -262,7 +261,7 @@ public sealed class SkinRepository
         FileHelper.CopyFolder(fromDir, dest, true);
 
         FileHelper.DeleteFolder(this.developPath);
-        FileHelper.CopyFolder(credentialsPath, this.developPath, true);
+        FileHelper.CopyFolder(cachedDevelopPath, this.developPath, true);
     }
 
     /// <summary>

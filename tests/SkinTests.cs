@@ -100,38 +100,38 @@ public class SkinTests
     {
         var repository = new SkinRepository(_root, "develop", "popups");
         string develop = Path.Combine(_root, "develop");
-        string catched = Path.Combine(_root, "catched");
+        string cached = Path.Combine(_root, "cached");
         MakeSkin("Base", "a.html", "c.html");
         Directory.CreateDirectory(develop);
         File.WriteAllText(Path.Combine(develop, "main.js"), "main");
         // Whole seconds: Mono sets write times to the microsecond, losing the last tick.
         foreach (var file in Directory.GetFiles(_root, "*", SearchOption.AllDirectories))
             File.SetLastWriteTime(file, new DateTime(2025, 1, 1, 12, 0, 0));
-        FileHelper.CopyFolder(develop, Path.Combine(catched, "develop"), true);
-        FileHelper.CopyFolder(Path.Combine(_root, "popups"), Path.Combine(catched, "schema"), true);
-        string catchedDevelop = Path.Combine(catched, "develop"), schema = Path.Combine(catched, "schema");
+        FileHelper.CopyFolder(develop, Path.Combine(cached, "develop"), true);
+        FileHelper.CopyFolder(Path.Combine(_root, "popups"), Path.Combine(cached, "schema"), true);
+        string cachedDevelop = Path.Combine(cached, "develop"), schema = Path.Combine(cached, "schema");
 
-        repository.SyncFileTimes(catchedDevelop, schema, "Base");
-        Assert.False(repository.HasChanges(catchedDevelop, schema, "Base"));
+        repository.SyncFileTimes(cachedDevelop, schema, "Base");
+        Assert.False(repository.HasChanges(cachedDevelop, schema, "Base"));
         File.WriteAllText(Path.Combine(_root, "popups", "Base", "c.html"), "edited");
         File.SetLastWriteTime(Path.Combine(_root, "popups", "Base", "c.html"), new DateTime(2025, 1, 2));
-        Assert.True(repository.HasChanges(catchedDevelop, schema, "Base"));
-        repository.SyncFileTimes(catchedDevelop, schema, "Base");
-        Assert.False(repository.HasChanges(catchedDevelop, schema, "Base"));
+        Assert.True(repository.HasChanges(cachedDevelop, schema, "Base"));
+        repository.SyncFileTimes(cachedDevelop, schema, "Base");
+        Assert.False(repository.HasChanges(cachedDevelop, schema, "Base"));
 
         File.WriteAllText(Path.Combine(develop, "extra.js"), "extra");
-        Assert.True(repository.HasChanges(catchedDevelop, schema, "Base"));
-        repository.RestoreSkin(catchedDevelop, schema, "Base");
+        Assert.True(repository.HasChanges(cachedDevelop, schema, "Base"));
+        repository.RestoreSkin(cachedDevelop, schema, "Base");
         Assert.Equal("c.html", File.ReadAllText(Path.Combine(_root, "popups", "Base", "c.html")));
         Assert.False(File.Exists(Path.Combine(develop, "extra.js")));
         // A skin that the schema does not hold is kept.
         MakeSkin("Local", "l.html");
-        repository.RestoreSkin(catchedDevelop, schema, "Local");
+        repository.RestoreSkin(cachedDevelop, schema, "Local");
         Assert.True(File.Exists(Path.Combine(_root, "popups", "Local", "l.html")));
 
         Assert.False(repository.ImportSkin(Path.Combine(_root, "nothing")));
         string import = _root + "-import";
-        FileHelper.CopyFolder(catched, import, false);
+        FileHelper.CopyFolder(cached, import, false);
         Assert.True(repository.ImportSkin(import));
         Assert.Equal(new[] { "develop", "schema" }, Directory.GetDirectories(_root).Select(Path.GetFileName).OrderBy(x => x));
     }
