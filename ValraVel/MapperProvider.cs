@@ -15,11 +15,11 @@ public sealed class MapperProvider
     /// Lazy&lt;T&gt; in its default mode is thread-safe, so the configuration is built only once,
     /// on the first GetMapper call, even with concurrent callers.
     /// </summary>
-    private static readonly Lazy<IMapper> Lazy = new Lazy<IMapper>(() => ConfigureMapper().CreateMapper());
+    private static readonly Lazy<IMapper> LazyMapper = new Lazy<IMapper>(() => ConfigureMapper().CreateMapper());
 
     public static IMapper GetMapper()
     {
-        return Lazy.Value;
+        return LazyMapper.Value;
     }
 
     /// <summary>

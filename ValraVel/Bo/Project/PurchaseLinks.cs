@@ -42,12 +42,12 @@ namespace ValraVel.Bo.Project
         /// <summary>
         /// Values are stored as given, so a null argument replaces the empty default.
         /// </summary>
-        public void Update( string purhaseLicenses, string purchaseRenewals, string purhaseOfflineLicenses, string purchaseOfflineRenewals )
+        public void Update( string purchaseLicenses, string purchaseRenewals, string purchaseOfflineLicenses, string purchaseOfflineRenewals )
         {
-            Licenses = purhaseLicenses;
+            Licenses = purchaseLicenses;
             Renewals = purchaseRenewals;
 
-            OfflineLicenses = purhaseOfflineLicenses;
+            OfflineLicenses = purchaseOfflineLicenses;
             OfflineRenewals = purchaseOfflineRenewals;
         }
     }
