@@ -32,11 +32,6 @@ public static class FileHelper
             Directory.Delete(p, true);
     }
 
-    public static void RemoveFolder(string p)
-    {
-        DeleteFolder(p);
-    }
-
     /// <summary>
     /// The shell's delete of a folder: owner window, path, to the recycle bin, silent. The folder
     /// is deleted for good.

@@ -279,7 +279,7 @@ public sealed class SkinRepository
         if (!Directory.Exists(tobedeleted))
             return;
 
-        FileHelper.RemoveFolder(tobedeleted);
+        FileHelper.DeleteFolder(tobedeleted);
     }
 
     #endregion
