@@ -126,7 +126,7 @@ public class ServiceTests : IDisposable
         Assert.Equal("new@example.com", projects[0].GetSettings().Support.Email);
 
         ProjectManager kept;
-        Assert.True(ProjectManager.GetProject(account, out kept));
+        Assert.True(ProjectManager.TryLoad(account, out kept));
         Assert.Equal("Alpha 2", kept.GetProjList().First().GetName());
         Assert.Same(account, kept.GetOwner());
     }

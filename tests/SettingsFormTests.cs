@@ -64,7 +64,7 @@ public class SettingsFormTests
         }
 
         ProjectManager saved;
-        Assert.True(ProjectManager.GetProject(account, out saved));
+        Assert.True(ProjectManager.TryLoad(account, out saved));
         project = saved.GetProjList().Single();
         var settings = project.GetSettings();
         Assert.True(settings.UseTopMostFlag.Value);

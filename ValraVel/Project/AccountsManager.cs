@@ -685,7 +685,7 @@ namespace ValraVel.Project
 
                 CheckExistence();
 
-                if (ProjectManager.GetProject(this, out _projectManager))
+                if (ProjectManager.TryLoad(this, out _projectManager))
                 {
                     return false;
                 }

@@ -21,7 +21,7 @@ namespace ValraVel.Project
         /// <summary>
         /// True when the account's saved projects were loaded; x is then linked to the account.
         /// </summary>
-        public static bool GetProject(AccountsManager.AccountItem p, out ProjectManager x)
+        public static bool TryLoad(AccountsManager.AccountItem p, out ProjectManager x)
         {
             object loaded;
             x = null;
